@@ -1,0 +1,68 @@
+using AlrivelSchooling.Models;
+using AlrivelSchooling.PostDtos;
+using AlrivelSchooling.ResultDtos;
+using Microsoft.AspNetCore.Components;
+using MercuryClient.Repos;
+
+namespace TeacherPortal.Pages.Exams.Comments
+{
+    public partial class EditTeacherRemark
+    {
+        IEnumerable<Exam>? exams;
+        ExamCommentPost note = new();
+        Student learner = new();
+        bool visible = false;
+        string msg = String.Empty;
+        [Parameter]
+        public long Id { get; set; }
+        [Parameter]
+        public bool Visible { get; set; }
+        IEnumerable<BehaviourNoteResult>? behaviourNotes;
+        [Inject]
+        ClientNote behaviour { get; set; } = default!;
+        [Inject]
+        ClientExamComment bNote { get; set; } = default!;
+        [Inject]
+        ClientExam xam { get; set; } = default!;
+        [Inject]
+        ClientStudent std { get; set; } = default!;
+
+        protected override async Task OnParametersSetAsync()
+        {
+            exams = await xam.GetWipExamsAsync();
+            var exr = await bNote.GetExamCommentAsync(Id);
+            if (exr is not null)
+            {
+                note = new()
+                {
+                    ExamId = exr.ExamId,
+                    Id = exr.Id,
+                    Comment = exr.Comment,
+                    StudentId = exr.StudentId
+                };
+                learner = exr.Student;
+                behaviourNotes = await behaviour.GetStudentNotesAsync(exr.Student.Id, exr.Exam.Id);
+            }
+        }
+
+        async void Add()
+        {
+            var res = await bNote.EditAsync(note);
+            if (res.IsSuccess)
+            {
+                note = new ExamCommentPost()
+                {
+                    Comment = note.Comment,
+                    StudentId = note.StudentId,
+                    ExamId = note.ExamId
+                };
+                visible = true;
+            }
+            else
+            {
+                msg = res.Message;
+            }
+            StateHasChanged();
+        }
+    }
+}

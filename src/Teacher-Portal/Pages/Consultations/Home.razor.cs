@@ -1,0 +1,25 @@
+using AlrivelSchooling;
+using AlrivelSchooling.ResultDtos;
+using AlrivelSchooling.Models;
+using MercuryClient.Repos;
+using Microsoft.AspNetCore.Components;
+using AlrivelComponents.Components;
+using TeacherPortal.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.JSInterop;
+using System.Security.Cryptography;
+using Blazer.Components;
+using System.Text.Json;
+using AlrivelSchooling.Dtos;
+using PdfClient;
+using System.Net.Http.Json;
+using TeacherPortal.Services;
+
+namespace TeacherPortal.Pages.Consultations
+{
+    [Route("/consultations")]
+    public partial class Home
+    {
+
+    }
+}

@@ -1,0 +1,85 @@
+using AlrivelComponents.Components;
+using Microsoft.AspNetCore.Components;
+using AlrivelSchooling.Dtos;
+using AlrivelSchooling.Models;
+using AlrivelSchooling.PostDtos;
+using AlrivelSchooling.ResultDtos;
+using MercuryClient.Repos;
+
+namespace TeacherPortal.Pages.Consultations;
+public partial class AddConsultationCount
+{
+    [Parameter]
+    public bool Visible { get; set; }
+    private bool busy;
+    [Inject]
+    private State State { get; set; } = default!;
+    [Inject]
+    private ClientConsultationDeclaration decl { get; set; } = default!;
+    [Inject]
+    private ClientConsultationCount bNote { get; set; } = default!;
+    [Inject]
+    private ClientExam xam { get; set; } = default!;
+    [Inject]
+    private ClientStudent std { get; set; } = default!;
+    [Inject]
+    private ClientClass form { get; set; } = default!;
+    IEnumerable<ClassResult>? forms = null;
+    IEnumerable<StudentDto>? students = null;
+    IEnumerable<Exam>? exams = null;
+    ConsultationCountPost note = new();
+    readonly Student learner = new();
+    string msg = string.Empty;
+    string formId = string.Empty;
+    bool visible = false;
+    IEnumerable<ConsultationDeclarationResult>? declarations = null;
+    long examId = default;
+    protected override async Task OnParametersSetAsync()
+    {
+        forms = await form.GetClassesByTeacherAsync(State.Id, false);
+        exams = await xam.GetWipExamsAsync();
+    }
+    async void GetStudents(ChangeEventArgs e)
+    {
+        var formId = e?.Value?.ToString();
+        if (!string.IsNullOrEmpty(formId))
+        {
+            busy = true;
+            StateHasChanged();
+            students = await std.GetStudentsByClassAsync(formId);
+            busy = false;
+
+            if (examId > 0)
+            {
+                declarations = await decl.GetDeclarationsAsync(formId, examId);
+            }
+        }
+        StateHasChanged();
+    }
+    void GetExam(ChangeEventArgs e)
+    {
+        if (e is not null && e.Value is not null)
+        {
+          var id = e?.Value?.ToString();
+          if (id is not null && long.TryParse(id, out var parsed))
+          {
+              examId = parsed;
+          }  
+        }
+       
+        StateHasChanged();
+    }
+    async void Add()
+    {
+        var cnt = await bNote.AddAsync(note);
+        if (cnt.IsSuccess)
+        {
+            visible = true;
+        }
+        else
+        {
+            msg = cnt.Message;
+        }
+        StateHasChanged();
+    }
+}

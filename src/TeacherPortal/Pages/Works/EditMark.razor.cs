@@ -1,0 +1,77 @@
+using KadComponents.Components;
+using KadSchooling.Dtos;
+using KadSchooling.Models;
+using KadSchooling.PostDtos;
+using KadSchooling.ResultDtos;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using MercuryClient.Repos;
+
+namespace TeacherPortal.Pages.Works;
+public partial class EditMark : ComponentBase
+{
+    [Inject]
+    private State State { get; set; } = default!;
+
+    [Inject]
+    private ClientStudent student { get; set; } = default!;
+
+    [Inject]
+    private ClientWork work { get; set; } = default!;
+
+    [Inject]
+    private ClientClass subject { get; set; } = default!;
+
+    [Inject]
+    private ClientMark mark { get; set; } = default!;
+
+    [Parameter]
+    public long ID { get; set; }
+
+    [Parameter]
+    public bool Visible { get; set; }
+
+    private MarkPost mk = new();
+    private MarkResult maki = default!;
+    private WorkResult wek = new();
+    private ClassResult klass = new() { Form = new Form { Description = "" }, Subject = new Subject { Name = "" } };
+    private string msg = string.Empty;
+    private bool msgVisible = false;
+
+    protected override async Task OnParametersSetAsync()
+    {
+        maki = await mark.GetMarkAsync(ID);
+        if (maki != null && maki.Student != null)
+        {
+            wek = await work.GetWorkAsync(maki.WorkId);
+            if (wek != null )
+            {
+                klass = await subject.GetClassAsync(wek.ClassId);
+            }
+            mk = new MarkPost
+            {
+                Comment = maki.Comment,
+                Score = maki.Score,
+                Id = maki.Id,
+                StudentId = maki.Student.Id,
+                WorkId = maki.Work.Id
+            };
+        }
+        
+    }
+
+    private async void Add()
+    {
+        var result = await mark.EditAsync(mk);
+        if (result.IsSuccess)
+        {
+            msgVisible = true;
+        }
+        else
+        {
+            msg = "Failed to edit the mark.";
+        }
+
+        StateHasChanged();
+    }
+}
