@@ -1,7 +1,5 @@
-using KadComponents.Dotnet;
-using KadSchooling.CustomExceptions;
-using KadSchooling.Dtos;
-using KadSchooling.Models.Enums;
+using AlrivelSchooling.Dtos;
+using AlrivelSchooling.Models.Enums;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 

@@ -1,6 +1,6 @@
-using KadSchooling.Dtos;
-using KadSchooling.PostDtos;
-using KadSchooling.ResultDtos;
+using AlrivelSchooling.Dtos;
+using AlrivelSchooling.PostDtos;
+using AlrivelSchooling.ResultDtos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using MercuryClient.Repos;

@@ -18,7 +18,7 @@ public class ClassResults : ComponentBase
     private IEnumerable<Form>? forms;
     private long examId;
 
-    [Inject] private State State { get; set; } = default!;
+    [Inject] private AlrivelSchooling.Dtos.State State { get; set; } = default!;
     [Inject] private ClientForm fom { get; set; } = default!;
     [Inject] private ClientReport report { get; set; } = default!;
     [Inject] private ClientExam xam { get; set; } = default!;

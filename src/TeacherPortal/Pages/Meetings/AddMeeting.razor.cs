@@ -14,7 +14,7 @@ namespace TeacherPortal.Pages.Meetings;
 
 public class AddMeeting : ComponentBase
 {
-    [Inject] private State State { get; set; } = null!;
+    [Inject] private AlrivelSchooling.Dtos.State State { get; set; } = null!;
     [Inject] private ClientMeeting meeting { get; set; } = null!;
     [Inject] private ClientClass klass { get; set; } = null!;
     [Parameter] public bool Visible { get; set; }

@@ -13,7 +13,7 @@ namespace TeacherPortal.Pages.ProfilePages;
 [Route("/teacher-profile")]
 public class Profiles : ComponentBase
 {
-    [Inject] private State State { get; set; } = null!;
+    [Inject] private AlrivelSchooling.Dtos.State State { get; set; } = null!;
     [Inject] private ClientTeacher tr { get; set; } = null!;
     [Inject] private ClientProfile ass { get; set; } = null!;
 

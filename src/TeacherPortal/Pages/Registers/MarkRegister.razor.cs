@@ -1,9 +1,9 @@
 using Microsoft.AspNetCore.Components;
 using MercuryClient.Repos;
-using KadSchooling.Models.Enums;
-using KadSchooling.Models;
-using KadSchooling.PostDtos;
-using KadSchooling.Dtos;
+using AlrivelSchooling.Models.Enums;
+using AlrivelSchooling.Models;
+using AlrivelSchooling.PostDtos;
+using AlrivelSchooling.Dtos;
 
 namespace TeacherPortal.Pages.Registers;
 
@@ -76,7 +76,7 @@ public partial class MarkRegister
         StateHasChanged();
     }
     [Inject]
-    KadSchooling.Dtos.State State { get; set; }
+    AlrivelSchooling.Dtos.State State { get; set; }
     [Inject]
     ClientDay day { get; set; }
     [Inject]

@@ -1,11 +1,9 @@
 using AlrivelComponents.Components;
 using AlrivelSchooling.Dtos;
 using AlrivelSchooling.Extensions;
-using AlrivelSchooling.Model;
 using AlrivelSchooling.Models;
 using AlrivelSchooling.PostDtos;
 using AlrivelSchooling.ResultDtos;
-using MercuryClient.CallResults;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;

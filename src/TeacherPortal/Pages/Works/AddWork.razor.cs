@@ -22,7 +22,7 @@ namespace TeacherPortal.Pages.Works
 {
     public class AddWork : ComponentBase
     {
-        [Inject] private State State { get; set; } = default!;
+        [Inject] private AlrivelSchooling.Dtos.State State { get; set; } = default!;
         [Inject] private ClientClass subject { get; set; } = default!;
         [Inject] private ClientWork work { get; set; } = default!;
         [Parameter] public string ClassId { get; set; } = string.Empty;

@@ -1,8 +1,8 @@
-using KadComponents.Components;
-using KadSchooling.Dtos;
-using KadSchooling.Models;
-using KadSchooling.PostDtos;
-using KadSchooling.ResultDtos;
+using AlrivelComponents.Components;
+using AlrivelSchooling.Dtos;
+using AlrivelSchooling.Models;
+using AlrivelSchooling.PostDtos;
+using AlrivelSchooling.ResultDtos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using MercuryClient.Repos;

@@ -1,6 +1,6 @@
-using KadComponents.Components;
-using KadSchooling.PostDtos;
-using KadSchooling.ResultDtos;
+using AlrivelComponents.Components;
+using AlrivelSchooling.PostDtos;
+using AlrivelSchooling.ResultDtos;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 

@@ -25,7 +25,7 @@ namespace TeacherPortal.Pages.Works
             public DateTime To { get; set; } = DateTime.Today;
         }
 
-        [Inject] private State State { get; set; }
+        [Inject] private AlrivelSchooling.Dtos.State State { get; set; }
         [Inject] private ClientForm fm { get; set; }
         [Inject] private ClientClass subj { get; set; }
         [Inject] private ClientMark mark { get; set; }

@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MercuryClient.Repos;
-using KadSchooling.Models;
-using KadSchooling.Dtos;
+using AlrivelSchooling.Models;
+using AlrivelSchooling.Dtos;
 using MercuryClient.Data;
 
 namespace TeacherPortal.Pages.Exams.Checks;
@@ -38,7 +38,7 @@ public class CheckSubjectComments : ComponentBase
         ));
         __builder.CloseComponent();
         __builder.AddMarkupContent(3, "\r\n\r\n");
-        __builder.OpenComponent<global::KadComponents.Components.Authenticate>(4);
+        __builder.OpenComponent<global::AlrivelComponents.Components.Authenticate>(4);
         __builder.AddAttribute(5, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             __builder2.OpenElement(6, "div");
             __builder2.AddAttribute(7, "class", "container");
@@ -119,7 +119,7 @@ public class CheckSubjectComments : ComponentBase
             }
             else
             {
-                __builder2.OpenComponent<global::KadComponents.Components.NoData>(49);
+                __builder2.OpenComponent<global::AlrivelComponents.Components.NoData>(49);
                 __builder2.AddComponentParameter(50, "DetailData", "subject comments");
                 __builder2.AddComponentParameter(51, "Loading", loading);
                 __builder2.CloseComponent();
@@ -129,7 +129,7 @@ public class CheckSubjectComments : ComponentBase
         ));
         __builder.CloseComponent();
         __builder.AddMarkupContent(52, "\r\n\r\n");
-        __builder.OpenComponent<global::KadComponents.Components.Busy>(53);
+        __builder.OpenComponent<global::AlrivelComponents.Components.Busy>(53);
         __builder.AddComponentParameter(54, "Visible", busy);
         __builder.CloseComponent();
     }

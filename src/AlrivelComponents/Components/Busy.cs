@@ -1,0 +1,7 @@
+using Microsoft.AspNetCore.Components;
+
+namespace AlrivelComponents.Components;
+
+public class Busy : ComponentBase
+{
+}

@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Document;
+
+internal class Placeholder
+{
+}

@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Dtos;
+
+public class CommentEntry
+{
+}

@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Extensions;
+
+internal class Placeholder
+{
+}

@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Models.Enums;
+
+public enum TypeOfTable
+{
+}

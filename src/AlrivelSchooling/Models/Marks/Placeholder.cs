@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Models.Marks;
+
+internal class Placeholder
+{
+}

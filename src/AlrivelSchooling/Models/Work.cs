@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Models;
+
+public class Work
+{
+}

@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.PostDtos;
+
+public class MarkPost
+{
+}

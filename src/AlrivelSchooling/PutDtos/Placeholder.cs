@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.PutDtos;
+
+internal class Placeholder
+{
+}

@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.ResultDtos;
+
+public class ClassResult
+{
+}

@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.StaticClasses;
+
+internal class Placeholder
+{
+}

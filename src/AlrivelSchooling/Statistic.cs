@@ -1,0 +1,5 @@
+namespace AlrivelSchooling;
+
+public class Statistic
+{
+}

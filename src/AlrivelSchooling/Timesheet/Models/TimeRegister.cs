@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Timesheet.Models;
+
+public class TimeRegister
+{
+}

@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Timetable.Models;
+
+public class DayEntry
+{
+}

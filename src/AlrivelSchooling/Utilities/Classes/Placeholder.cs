@@ -1,0 +1,5 @@
+namespace AlrivelSchooling.Utilities.Classes;
+
+internal class Placeholder
+{
+}

@@ -1,0 +1,5 @@
+namespace MercuryClient.Data.Client;
+
+public class Env
+{
+}

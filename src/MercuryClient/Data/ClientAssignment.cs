@@ -1,0 +1,5 @@
+namespace MercuryClient.Data;
+
+public class ClientAssignment
+{
+}

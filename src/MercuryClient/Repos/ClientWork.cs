@@ -1,0 +1,5 @@
+namespace MercuryClient.Repos;
+
+public class ClientWork
+{
+}

@@ -1,0 +1,5 @@
+namespace PdfClient;
+
+public static class PdfGetter
+{
+}

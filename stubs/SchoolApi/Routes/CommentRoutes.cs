@@ -1,0 +1,8 @@
+namespace SchoolApi.Routes;
+
+public static class CommentRoutes
+{
+    public static void MapCommentRoutes(this IEndpointRouteBuilder api)
+    {
+    }
+}

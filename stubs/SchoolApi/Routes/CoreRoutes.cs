@@ -1,0 +1,8 @@
+namespace SchoolApi.Routes;
+
+public static class CoreRoutes
+{
+    public static void MapCoreRoutes(this IEndpointRouteBuilder api)
+    {
+    }
+}
