@@ -22,7 +22,7 @@ public abstract class ClientBase(HttpClient http, State state)
 
     protected async Task<T> PostForJsonAsync<T>(string path, object body)
     {
-        using var response = await http.PostAsJsonAsync(Url(path), body, body.GetType());
+        using var response = await http.PostAsync(Url(path), JsonContent.Create(body, body.GetType()));
         if (!response.IsSuccessStatusCode || response.StatusCode == HttpStatusCode.NoContent)
             return default;
         return await response.Content.ReadFromJsonAsync<T>();
