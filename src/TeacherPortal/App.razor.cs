@@ -20,6 +20,7 @@ namespace TeacherPortal
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
+            if (State.BaseUrl is null) return;
             builder.OpenComponent<Router>(0);
             builder.AddComponentParameter(1, "AppAssembly", typeof(App).Assembly);
             builder.AddAttribute(2, "Found", new RenderFragment<RouteData>(routeData => found =>

@@ -1,5 +1,6 @@
 using AlrivelSchooling.Models;
 using AlrivelSchooling.ResultDtos;
+using AlrivelSchooling.Timetable.Models;
 
 namespace AlrivelSchooling.Dtos;
 
@@ -30,7 +31,7 @@ public class State
     /// <summary>Titles of the pop-ups now open; a page waits until its pop-up's title is gone.</summary>
     public List<string> VisiblePops { get; } = new();
 
-    public IEnumerable<EntryDto> TableEntries { get; set; }
+    public IEnumerable<DayEntry> TableEntries { get; set; }
 
     public IEnumerable<ConsultationResult> Consultations { get; set; }
 

@@ -14,6 +14,8 @@ public class TeacherDto
 
     public string LastName { get; set; }
 
+    public string Name => $"{Title} {FirstName} {LastName}";
+
     public bool IsAdmin { get; set; }
 
     public byte[] Data { get; set; }

@@ -1,5 +1,8 @@
+using AlrivelSchooling.Models;
+
 namespace AlrivelSchooling.ResultDtos;
 
-public class WorkResult
+/// <summary>A work as the API returns it on its own.</summary>
+public class WorkResult : Work
 {
 }

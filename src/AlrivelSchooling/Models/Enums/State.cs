@@ -1,5 +1,10 @@
 namespace AlrivelSchooling.Models.Enums;
 
+/// <summary>A student's attendance on a school day.</summary>
 public enum State
 {
+    Present,
+    Absent,
+    Late,
+    Excused
 }

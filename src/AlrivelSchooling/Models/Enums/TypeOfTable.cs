@@ -2,4 +2,6 @@ namespace AlrivelSchooling.Models.Enums;
 
 public enum TypeOfTable
 {
+    Class,
+    Teacher
 }

@@ -1,5 +1,8 @@
+using AlrivelSchooling.Dtos;
+
 namespace AlrivelSchooling.Timetable.Models;
 
 public class ClassEntry
 {
+    public IEnumerable<EntryDto> Entries { get; set; }
 }

@@ -1,5 +1,11 @@
+using AlrivelSchooling.Dtos;
+using AlrivelSchooling.Models.Enums;
+
 namespace AlrivelSchooling.Timetable.Models;
 
 public class DayEntry
 {
+    public DayofWeek Day { get; set; }
+
+    public IEnumerable<EntryDto> Entries { get; set; }
 }

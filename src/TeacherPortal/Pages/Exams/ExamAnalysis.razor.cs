@@ -1,4 +1,3 @@
-using AlrivelSchooling.Document;
 using AlrivelSchooling.Dtos;
 using AlrivelSchooling.Models;
 using MercuryClient.Repos;

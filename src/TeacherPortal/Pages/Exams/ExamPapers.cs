@@ -6,7 +6,6 @@ using AlrivelComponents.Components;
 using AlrivelSchooling.Dtos;
 using AlrivelSchooling.Models;
 using AlrivelSchooling.PostDtos;
-using AlrivelSchooling.PutDtos;
 using AlrivelSchooling.ResultDtos;
 using Microsoft.AspNetCore.Components.Web;
 using System.Globalization;

@@ -6,7 +6,6 @@ using AlrivelSchooling.Models;
 using AlrivelSchooling.ResultDtos;
 using AlrivelSchooling.Timesheet.Models;
 using AlrivelSchooling.Timetable.Models;
-using AlrivelSchooling.Utilities.Classes;
 
 using MercuryClient.Repos;
 

@@ -130,7 +130,7 @@ public partial class AddBulkMarks : ComponentBase
                 })
                 .ToList();
 
-            var res = await mark.AddBulkAsync(new WorkMarks{Posts = all});
+            var res = await mark.AddBulkAsync(new AlrivelSchooling.Dtos.WorkMarks{Posts = all});
 
             if (res.IsSuccess)
             {

@@ -1,6 +1,5 @@
 using AlrivelComponents.Components;
 using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Extensions;
 using AlrivelSchooling.Models;
 using AlrivelSchooling.PostDtos;
 using AlrivelSchooling.ResultDtos;
@@ -176,6 +175,7 @@ namespace TeacherPortal.Pages.Works
                                 var localMark = new LocalBulkMark
                                 {
                                     Student = learner,
+                                    Work = item,
                                     BulkMark = bulkMark
                                 };
                                 marks.Add(localMark);
@@ -205,7 +205,7 @@ namespace TeacherPortal.Pages.Works
                     StudentId = x.Student.Id,
                     WorkId = x.BulkMark.WorkId,
                 }).ToList();
-                OperationResult result = await mark.AddBulkAsync(new WorkMarks() { Posts = m });
+                OperationResult result = await mark.AddBulkAsync(new AlrivelSchooling.Dtos.WorkMarks() { Posts = m });
                 if (result.IsSuccess)
                 {
                     type = MessageBox.MessageType.Success;

@@ -1,10 +1,8 @@
 using AlrivelComponents.Components;
 using AlrivelSchooling;
 using AlrivelSchooling.Dtos;
-using AlrivelSchooling.Extensions;
 using AlrivelSchooling.Models;
 using AlrivelSchooling.Models.Enums;
-using AlrivelSchooling.Models.Marks;
 using AlrivelSchooling.PostDtos;
 using AlrivelSchooling.ResultDtos;
 using MercuryClient.Repos;

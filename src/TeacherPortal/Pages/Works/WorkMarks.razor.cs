@@ -2,7 +2,6 @@ using AlrivelComponents.Components;
 using AlrivelSchooling.Dtos;
 using AlrivelSchooling.Models;
 using AlrivelSchooling.ResultDtos;
-using AlrivelSchooling.StaticClasses;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

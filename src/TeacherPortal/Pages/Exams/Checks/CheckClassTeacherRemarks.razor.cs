@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components;
 
 namespace TeacherPortal.Pages.Exams.Checks
 {
-    [Route("/exams/check-class-teacher-remarks")]
     public partial class CheckClassTeacherRemarks
     {
 

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components;
 
 namespace TeacherPortal.Pages.Exams.Comments;
 
-[Route("/exams/subject-comments")]
 public partial class SubjectComments
 {
     [Inject]

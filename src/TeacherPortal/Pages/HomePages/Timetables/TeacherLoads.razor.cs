@@ -23,7 +23,6 @@ namespace TeacherPortal.Pages.HomePages.Timetables
             if (Load?.Loads is null)
                 return;
 
-            float half = Load.Loads.Count() / 2f;
             var loads = Load.Loads.ToList();
 
             builder.OpenElement(0, "div");
@@ -34,7 +33,7 @@ namespace TeacherPortal.Pages.HomePages.Timetables
             builder.AddAttribute(5, "class", "table small table-striped");
             builder.AddMarkupContent(6, "<thead><tr><th>Code</th><th>Subject</th><th>Class</th><th class=\"text-end\">Load</th></tr></thead>");
             builder.OpenElement(7, "tbody");
-            for (int i = 0; i < half; i++)
+            for (int i = 0; i < loads.Count; i++)
             {
                 var load = loads[i];
                 builder.OpenElement(8, "tr");
@@ -43,6 +42,13 @@ namespace TeacherPortal.Pages.HomePages.Timetables
                 builder.CloseElement();
                 builder.OpenElement(11, "td");
                 builder.AddContent(12, load.Allocation.SubjectId);
+                builder.CloseElement();
+                builder.OpenElement(13, "td");
+                builder.AddContent(14, Classes?.FirstOrDefault(x => x.Id == load.Allocation.ClassId)?.Description);
+                builder.CloseElement();
+                builder.OpenElement(15, "td");
+                builder.AddAttribute(16, "class", "text-end");
+                builder.AddContent(17, load.Periods);
                 builder.CloseElement();
                 builder.CloseElement();
             }

@@ -18,6 +18,7 @@ public class TeacherTimetable : ComponentBase
     private string html = string.Empty;
     private int duration;
     private TableTeacher? kls;
+    private TeacherLoad? tLoads;
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
@@ -84,6 +85,10 @@ public class TeacherTimetable : ComponentBase
                         }
                     }
                 }
+                __builder2.OpenComponent<TeacherLoads>(25);
+                __builder2.AddComponentParameter(26, "Load", tLoads);
+                __builder2.AddComponentParameter(27, "Classes", tableClasses);
+                __builder2.CloseComponent();
             }
         }
         ));
@@ -105,7 +110,8 @@ public class TeacherTimetable : ComponentBase
     protected override async Task OnParametersSetAsync()
     {
         periods = await table.GetPeriodsAsync();
-        var tLoads = await table.GetTeacherLoadsAsync(state.Id);
+        tLoads = await table.GetTeacherLoadsAsync(state.Id);
+        state.TableEntries = await table.GetEntriesAsync(state.Id, TypeOfTable.Teacher);
 
 
         if (tLoads is not null)

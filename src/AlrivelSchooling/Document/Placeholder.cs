@@ -1,5 +1,0 @@
-namespace AlrivelSchooling.Document;
-
-internal class Placeholder
-{
-}

@@ -1,5 +1,0 @@
-namespace AlrivelSchooling.Extensions;
-
-internal class Placeholder
-{
-}

@@ -1,0 +1,9 @@
+namespace AlrivelSchooling.Models.Enums;
+
+/// <summary>Who set the work.</summary>
+public enum ExamBoard
+{
+    Internal,
+    MANEB,
+    Cambridge
+}

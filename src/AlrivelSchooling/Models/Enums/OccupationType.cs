@@ -1,0 +1,7 @@
+namespace AlrivelSchooling.Models.Enums;
+
+public enum OccupationType
+{
+    Education,
+    Employment
+}

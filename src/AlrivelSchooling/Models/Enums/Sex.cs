@@ -1,0 +1,7 @@
+namespace AlrivelSchooling.Models.Enums;
+
+public enum Sex
+{
+    Male,
+    Female
+}

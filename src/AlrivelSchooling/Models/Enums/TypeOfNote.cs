@@ -1,0 +1,7 @@
+namespace AlrivelSchooling.Models.Enums;
+
+public enum TypeOfNote
+{
+    Bad,
+    Good
+}

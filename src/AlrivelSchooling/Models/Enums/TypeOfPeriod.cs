@@ -1,0 +1,8 @@
+namespace AlrivelSchooling.Models.Enums;
+
+public enum TypeOfPeriod
+{
+    Lesson,
+    Break,
+    Lunch
+}

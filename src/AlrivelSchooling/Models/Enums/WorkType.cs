@@ -1,0 +1,9 @@
+namespace AlrivelSchooling.Models.Enums;
+
+public enum WorkType
+{
+    Exercise,
+    Assignment,
+    Test,
+    Exam
+}

@@ -1,5 +1,0 @@
-namespace AlrivelSchooling.Models.Marks;
-
-internal class Placeholder
-{
-}

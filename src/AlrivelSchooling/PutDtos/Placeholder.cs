@@ -1,5 +1,0 @@
-namespace AlrivelSchooling.PutDtos;
-
-internal class Placeholder
-{
-}

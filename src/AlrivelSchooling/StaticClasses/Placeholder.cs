@@ -1,5 +1,0 @@
-namespace AlrivelSchooling.StaticClasses;
-
-internal class Placeholder
-{
-}

@@ -1,5 +1,0 @@
-namespace AlrivelSchooling.Utilities.Classes;
-
-internal class Placeholder
-{
-}

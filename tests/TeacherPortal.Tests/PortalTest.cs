@@ -1,0 +1,39 @@
+using AlrivelSchooling.Dtos;
+using Bunit;
+using MercuryClient;
+using MercuryClient.Repos;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using SchoolApi;
+
+namespace TeacherPortal.Tests;
+
+/// <summary>Renders the portal's pages with the services Program.cs registers, against the API stand-in running in-process.</summary>
+public abstract class PortalTest : BunitContext
+{
+    protected readonly WebApplicationFactory<Db> Api = new();
+
+    protected PortalTest()
+    {
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        Services.AddScoped(_ => Api.CreateClient());
+        Services.AddScoped<State>();
+        Services.AddMercuryClient();
+        State.BaseUrl = Api.Server.BaseAddress.ToString();
+    }
+
+    protected State State => Services.GetRequiredService<State>();
+
+    protected T Repo<T>() => Services.GetRequiredService<T>();
+
+    /// <summary>Logs a seeded teacher in, as the log-in page does.</summary>
+    protected async Task LogInAsync(string id = "T001") =>
+        State.Teacher = await Repo<ClientTeacher>().GetTeacherAsync(id);
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        if (disposing)
+            Api.Dispose();
+    }
+}
