@@ -292,7 +292,7 @@ namespace TeacherPortal.Pages.Works
         {
             busy = true;
             label = "Getting marks";
-            level = forms?.FirstOrDefault(x => x.Id == filter.Subject)?.Level ?? level;
+            level = forms?.FirstOrDefault(x => x.Id == classes?.FirstOrDefault(c => c.Id == filter.Subject)?.FormId)?.Level ?? level;
             StateHasChanged();
 
             try

@@ -35,6 +35,9 @@ namespace TeacherPortal.Pages.Exams.Comments
         [Inject]
         private ClientExamComment com { get; set; }
 
+        [Inject]
+        private AlrivelSchooling.Dtos.State State { get; set; }
+
         private Form klass = new Form();
         private Exam exam = new Exam();
         private bool busy;
@@ -203,7 +206,7 @@ namespace TeacherPortal.Pages.Exams.Comments
 
         protected override async Task OnParametersSetAsync()
         {
-            klass = (await form.GetLocalFormsAsync(FormId)).FirstOrDefault(x => x.Id == FormId);
+            klass = (await form.GetLocalFormsAsync(State.Id)).FirstOrDefault(x => x.Id == FormId);
             exam = await xam.GetExamAsync(ExamId);
             await GetNotes();
         }
