@@ -73,7 +73,9 @@ public class ConsultationTests : PortalTest
 
         cut.Find("a.btn-info").Click();
         var add = cut.FindComponent<AddDeclaration>();
+        File.WriteAllText("/tmp/ct/d1.txt", add.Markup);
         add.FindAll("select")[0].Change("2");
+        File.WriteAllText("/tmp/ct/d2.txt", add.Markup);
         add.FindAll("select")[1].Change("F1-BIO");
         add.Find("#possible").Change("6");
         add.Find("input[type=submit]").Click();
@@ -135,6 +137,7 @@ public class ConsultationTests : PortalTest
         cut.Find("form").Submit();
 
         cut.WaitForAssertion(() => Assert.Contains("successfully added", cut.Markup), Wait);
+        File.WriteAllText("/tmp/ct/c.txt", cut.Markup + string.Join(",", Api.Services.GetRequiredService<Db>().ConsultationCounts.Select(c => c.StudentId + c.DeclarationId + ":" + c.Actual)));
         var saved = await Repo<ClientConsultationCount>().GetAllAsync(1);
         Assert.Equal(["S001:3", "S002:5", "S003:2", "S004:4"], saved.Select(c => $"{c.StudentId}:{c.Actual}").Order());
         cut.Find(".message-box button").Click();

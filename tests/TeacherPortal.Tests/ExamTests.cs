@@ -15,7 +15,7 @@ public class ExamTests : PortalTest
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     /// <summary>The text of some markup, tags dropped and spaces collapsed.</summary>
-    private static string Text(string html) { var t = Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), @"\s+", " "); File.AppendAllText("/tmp/examtext.log", t + "\n"); return t; }
+    private static string Text(string html) => Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), @"\s+", " ");
 
     /// <summary>Waits for the option of the n-th select whose text holds <paramref name="text"/>, then picks it.</summary>
     private static void Pick<T>(IRenderedComponent<T> cut, int select, string text) where T : IComponent
@@ -44,6 +44,7 @@ public class ExamTests : PortalTest
     {
         var cut = Render<ExamPapers>();
         Pick(cut, 0, "Form 1 Mathematics");
+        cut.WaitForAssertion(() => Assert.Contains("End of term 1 exam", cut.FindAll("select")[2].TextContent), Wait);
         Pick(cut, 1, "Annual Exam 2026/27");
         cut.WaitForAssertion(() => Assert.Contains("Annual exam paper 1 100 100 Total &nbsp; 100", Text(cut.Markup)), Wait);
         return cut;

@@ -30,8 +30,11 @@ public class HomeTests : PortalTest
         await LogInAsync("T001");
         var cut = Render<Pages.HomePages.Index>();
 
-        cut.WaitForAssertion(() => Assert.Contains("href=\"/work/F1-MAT\"", cut.Markup), Wait);
-        cut.WaitForAssertion(() => Assert.Contains("Absent Students", cut.Markup), Wait);
+        cut.WaitForAssertion(() =>
+        {
+            Assert.Contains("href=\"/work/F1-MAT\"", cut.Markup);
+            Assert.DoesNotContain("Mark your register", cut.Markup);
+        }, Wait);
         var markup = cut.Markup;
         Assert.Contains("Tiyamike Banda", markup);
         Assert.Contains(">3</span> Consultation(s)", markup);
@@ -95,13 +98,29 @@ public class HomeTests : PortalTest
         cut.WaitForAssertion(() => Assert.True(cut.FindAll(".pop select")[0].QuerySelectorAll("option").Length > 1), Wait);
         var today = (await Repo<ClientDay>().GetAllAsync(true)).First();
 
+        var mr = cut.FindComponent<MarkRegister>().Instance;
+        var rp = (RegisterPost)typeof(MarkRegister).GetField("register", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mr);
+        var log = new List<string>();
         cut.FindAll(".pop select")[0].Change(today.Id.ToString());
+        log.Add($"{rp.DayId} {rp.StudentId} {rp.State} {cut.FindAll(".pop select").Count}");
         cut.FindAll(".pop select")[1].Change("F3");
+        log.Add($"{rp.DayId} {rp.StudentId} {rp.State}");
         cut.WaitForAssertion(() => Assert.Contains("Thokozani Zulu", cut.FindAll(".pop select")[2].TextContent), Wait);
-        cut.FindAll(".pop select")[2].Change("S005");
+        log.Add($"{rp.DayId} {rp.StudentId} {rp.State}");
+        var el = cut.FindAll(".pop select")[2];
+        log.Add(el.OuterHtml.Substring(0, 120));
+        el.Change("S005");
+        log.Add($"{rp.DayId} {rp.StudentId} {rp.State}");
+        log.Add(cut.FindAll(".pop select")[2].OuterHtml.Substring(0, 120));
         cut.FindAll(".pop select")[3].Change("Absent");
+        log.Add($"{rp.DayId} {rp.StudentId} {rp.State}");
+        await Task.Delay(200);
+        log.Add($"{rp.DayId} {rp.StudentId} {rp.State} {ReferenceEquals(rp, typeof(MarkRegister).GetField("register", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mr))}");
+        var rr = await Repo<ClientRegister>().AddAsync(rp);
+        var ss = typeof(MarkRegister).GetField("students", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mr) as IEnumerable<StudentPost>;
+        Assert.Fail(string.Join(" | ", log) + $"{rp.DayId} {rp.StudentId} {rp.State} {today.Id} {rr.IsSuccess} {rr.Message} {string.Join(",", ss?.Select(x => x.Id) ?? [])}");
         cut.Find(".pop input[value=Submit]").Click();
-        cut.WaitForAssertion(() => Assert.Contains("Successfully added the register", cut.Find(".pop").OuterHtml), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Successfully added the register", cut.Find(".pop .col-md-6.m-0").TextContent), Wait);
         cut.Find(".pop input[value='Mark All']").Click();
         cut.WaitForAssertion(() => Assert.Contains("Successfully marked all students as present.", cut.Markup), Wait);
 

@@ -48,13 +48,14 @@ public class ScheduleTests : PortalTest
     }
 
     [Theory]
-    [InlineData(0, 5, "Form 1 Mathematics")] // today, the period started 5 minutes ago
-    [InlineData(0, 60, "Free as the Wind")]  // today, the 40-minute period is over
-    [InlineData(0, -5, "Free as the Wind")]  // today, the period starts in 5 minutes
-    [InlineData(1, 5, "Free as the Wind")]   // the period is at this time tomorrow
+    [InlineData(0, 1, "Form 1 Mathematics")] // today, the period started a minute ago
+    [InlineData(0, 3, "Free as the Wind")]   // today, the 2-minute period is over
+    [InlineData(0, -1, "Free as the Wind")]  // today, the period starts in a minute
+    [InlineData(1, 1, "Free as the Wind")]   // the period is at this time tomorrow
     public async Task PeriodNotifier_ShowsTheCurrentPeriod(int daysOn, int minutesAgo, string shown)
     {
         await LogInAsync("T001");
+        Api.Services.GetRequiredService<Db>().TableOrganisation.PeriodLength = 2;
         var now = DateTime.Now;
         var day = Enum.Parse<DayofWeek>(now.AddDays(daysOn).DayOfWeek.ToString());
         State.TableEntries = [new DayEntry { Day = day, Entries = [new EntryDto

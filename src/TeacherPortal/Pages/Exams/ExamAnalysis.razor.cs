@@ -355,6 +355,7 @@ namespace TeacherPortal.Pages.Exams
                 busy = true;
                 StateHasChanged();
                 grades = new();
+                minMark = maxMark = aveMark = passRate = 0; mins = maxes = null;
                 examTests = await examTest.GetWorkAsync(klass.Id, xam.Id);
                 entries = await com.GetAnalysisAsync(klass.Id, xam.Id);
                 if (entries != null && entries.Any())

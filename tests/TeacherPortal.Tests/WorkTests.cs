@@ -1,0 +1,219 @@
+using AlrivelSchooling.Models;
+using AlrivelSchooling.Models.Enums;
+using AlrivelSchooling.PostDtos;
+using Bunit;
+using MercuryClient.Repos;
+using Microsoft.AspNetCore.Components;
+using TeacherPortal.Pages.Klasses;
+using W = TeacherPortal.Pages.Works;
+
+namespace TeacherPortal.Tests;
+
+// F1-MAT-20261207-Exercise (out of 20) has marks for S001 Chikondi Mwale 19 and S002 Tiyamike Banda 10 only;
+// S002 has no mark in F1-ENG-20261012-Test. F1 is junior (pass 50%), F3 senior (pass 40%).
+public class WorkTests : PortalTest
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+    private const string Circles = "F1-MAT-20261207-Exercise";
+
+    private static string[] Cells(AngleSharp.Dom.IElement row) => row.QuerySelectorAll("td").Select(d => d.TextContent.Trim()).ToArray();
+
+    /// <summary>Closes the pop-up's success message, then the pop-up.</summary>
+    private static void CloseSaved<T>(IRenderedComponent<T> cut) where T : IComponent
+    {
+        cut.WaitForAssertion(() => cut.Find(".message-box button").Click(), Wait);
+        cut.Find(".btn-close").Click();
+    }
+
+    /// <summary>Waits for a page that navigates once its message is closed (no render to wait on).</summary>
+    private async Task AssertNavigatedTo(string end)
+    {
+        var nav = Services.GetRequiredService<NavigationManager>();
+        for (var i = 0; i < 200 && !nav.Uri.EndsWith(end); i++)
+            await Task.Delay(50);
+        Assert.EndsWith(end, nav.Uri);
+    }
+
+    [Fact]
+    public void ForecastGrades_ShowsEachStudentsMarkSymbolAndPass()
+    {
+        var cut = Render<ForecastGrades>(p => p.Add(x => x.ID, "F3-BIO"));
+
+        cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll("tbody tr").Count), Wait);
+        Assert.Equal("Form 3 Biology Students", cut.Find("h3").TextContent);
+        Assert.Equal(["Chisomo Kamanga Female 29 9 text-danger", "Limbani Chirwa Male 49 7 text-success",
+            "Tamanda Gondwe Female 60 4 text-success", "Thokozani Zulu Male 76 1 text-success"],
+            cut.FindAll("tbody tr").Select(r => string.Join(" ", Cells(r)) + " " + r.QuerySelector("td:last-child").ClassList.Last()));
+    }
+
+    [Fact]
+    public async Task StudentMarks_ShowsTheRecordAnalysisAndGraph()
+    {
+        await LogInAsync();
+        var cut = Render<StudentMarks>(p => p.Add(x => x.Student, "S003").Add(x => x.Class, "F1-MAT"));
+
+        cut.WaitForAssertion(() => Assert.Equal(6, cut.FindAll("table.table-hover tbody tr").Count), Wait);
+        Assert.StartsWith("Mphatso Nkhoma's", cut.Find("h3").TextContent); // the page never loads the class's name
+        var rows = cut.FindAll("table.table-hover tbody tr");
+        Assert.Equal(("07/12/2026", "", "text-danger"), (Cells(rows[0])[0], Cells(rows[0])[4], rows[0].ClassName));
+        Assert.Equal(["13/10/2025", "Number bases", "Exercise", "20", "10", "50", "Fair"], Cells(rows[5]));
+        Assert.Equal("text-success", rows[5].ClassName);
+        Assert.Equal(["Marks 5", "Passed 1", "Average (%) 40.2", "Highest (%) 50", "Lowest (%) 33", "Symbol F"],
+            cut.FindAll("table.table-borderless tr").Select(r => string.Join(" ", Cells(r))));
+        Assert.Equal(5, cut.FindAll("svg circle").Count);
+    }
+
+    [Fact]
+    public async Task Works_AddsEditsAndDeletesAWork()
+    {
+        await LogInAsync();
+        var works = Repo<ClientWork>();
+        var cut = Render<W.Works>(p => p.Add(x => x.Class, "F1-MAT"));
+        cut.WaitForAssertion(() => Assert.Equal(["2026", "2025"], cut.FindAll("summary").Select(s => s.TextContent)), Wait);
+
+        cut.FindAll("a").First(a => a.TextContent.Contains("Add Work")).Click();
+        cut.WaitForAssertion(() => Assert.Equal("Form 1 Mathematics", cut.Find(".pop input[disabled]").GetAttribute("value")), Wait);
+        await Task.Delay(300);//DBG
+        cut.Find(".pop #date").Change("2027-01-15");
+        cut.Find(".pop #topic").Change("Probability");
+        cut.Find(".pop #possible").Change("40");
+        cut.FindAll(".pop select")[0].Change("Test");
+        cut.FindAll(".pop select")[1].Change("MANEB");
+        var dbgHtml = cut.Find(".pop").OuterHtml;//DBG
+        cut.Find(".pop input[type=submit]").Click();
+        CloseSaved(cut);
+        cut.WaitForAssertion(() => Assert.Equal(["2027", "2026", "2025"], cut.FindAll("summary").Select(s => s.TextContent)), Wait);
+        var work = (await works.GetWorkByClassAsync("F1-MAT")).Single(w => w.Description == "Probability");
+        if (!work.Id.Contains("Test")) File.WriteAllText("/tmp/pop.html", dbgHtml + "\n" + cut.Markup);//DBG
+        Assert.StartsWith("F1-MAT-20270115-Test-", work.Id);
+        Assert.Equal((new DateTime(2027, 1, 15), 40, WorkType.Test, ExamBoard.MANEB), (work.Date, work.PossibleMark, work.Type, work.Board));
+
+        cut.Find("a.btn-success").Click(); // the newest work: Probability
+        cut.WaitForAssertion(() => cut.Find(".pop #topic").Change("Probability trees"), Wait);
+        cut.Find(".pop input[type=submit]").Click();
+        CloseSaved(cut);
+        cut.WaitForAssertion(() => Assert.Contains("Probability trees", cut.Markup), Wait);
+        Assert.Equal("Probability trees", (await works.GetWorkAsync(work.Id)).Description);
+
+        cut.Find("button.btn-danger").Click();
+        cut.WaitForAssertion(() => cut.Find(".message-box button.btn-primary").Click(), Wait); // Yes
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("summary").Count), Wait);
+        Assert.Null(await works.GetWorkAsync(work.Id));
+    }
+
+    [Fact]
+    public async Task WorkMarks_AddsEditsAndDeletesAMark()
+    {
+        await LogInAsync();
+        var marks = Repo<ClientMark>();
+        var cut = Render<W.WorkMarks>(p => p.Add(x => x.ID, Circles));
+        cut.WaitForAssertion(() => Assert.Equal(["Chikondi Mwale", "Tiyamike Banda"], cut.FindAll("tbody tr").Select(r => Cells(r)[0])), Wait);
+
+        cut.Find("button.btn-primary").Click(); // Add Mark
+        cut.WaitForAssertion(() => cut.Find(".pop select").Change("S003"), Wait);
+        cut.Find(".pop input[type=number]").Change("15");
+        cut.Find(".pop input[placeholder=Comment]").Change("Good effort");
+        cut.Find(".pop form").Submit();
+        CloseSaved(cut);
+        cut.WaitForAssertion(() => Assert.Equal(["Mphatso Nkhoma", "15", "Good effort"], Cells(cut.FindAll("tbody tr")[1]).Take(3)), Wait);
+        var id = (await marks.GetMarksAsync(Circles)).Single(m => m.StudentId == "S003").Id;
+
+        cut.FindAll("tbody tr")[1].QuerySelector("button[title=Edit]").Click();
+        cut.WaitForAssertion(() => Assert.Equal("15", cut.Find(".pop input[type=number]").GetAttribute("value")), Wait);
+        cut.Find(".pop input[type=number]").Change("12");
+        cut.Find(".pop input[placeholder=Comment]").Change("Rechecked");
+        cut.Find(".pop form").Submit();
+        CloseSaved(cut);
+        cut.WaitForAssertion(() => Assert.Contains("Rechecked", cut.Markup), Wait);
+        var mark = await marks.GetMarkAsync(id);
+        Assert.Equal((12, "Rechecked"), (mark.Score, mark.Comment));
+
+        cut.FindAll("tbody tr")[1].QuerySelector("button[title=Delete]").Click();
+        cut.WaitForAssertion(() => cut.Find(".message-box button.btn-primary").Click(), Wait); // Yes
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tbody tr").Count), Wait);
+        Assert.Null(await marks.GetMarkAsync(id));
+    }
+
+    [Fact]
+    public async Task AddBulkMarks_SavesTheMarksEntered()
+    {
+        var cut = Render<W.AddBulkMarks>(p => p.Add(x => x.WorkId, Circles));
+        cut.WaitForAssertion(() => Assert.Equal(["Kondwani Phiri", "Mphatso Nkhoma"], cut.FindAll(".report-entry").Select(x => x.TextContent)), Wait);
+
+        cut.FindAll("form input[type=number]")[0].Change("18");
+        cut.FindAll("form input[type=text]")[0].Change("Well done");
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => cut.Find(".message-box button").Click(), Wait);
+
+        await AssertNavigatedTo("/marks/" + Circles);
+        var mark = (await Repo<ClientMark>().GetMarksAsync(Circles)).Single(m => m.StudentId == "S004");
+        Assert.Equal((18, "Well done"), (mark.Score, mark.Comment));
+        Assert.Equal("S003", Assert.Single(await Repo<ClientMark>().GetStudentsWithoutMarksAsync(Circles)).Student.Id); // left blank: not saved
+    }
+
+    [Fact]
+    public async Task AddStudentMarks_SavesTheMarksOfTheWorksLacking()
+    {
+        var cut = Render<W.AddStudentMarks>(p => p.Add(x => x.StudentId, "S002").Add(x => x.ClassId, "F1-ENG"));
+        cut.WaitForAssertion(() => Assert.Equal(["12/10/2026", "Comprehension", "50"], cut.FindAll(".report-entry").Select(x => x.TextContent)), Wait);
+
+        cut.Find("form input[type=number]").Change("41");
+        cut.Find("form input[type=text]").Change("Much better");
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => cut.Find(".message-box button").Click(), Wait);
+
+        await AssertNavigatedTo("/student-marks/S002/F1-ENG");
+        var mark = (await Repo<ClientMark>().GetMarksAsync("F1-ENG", "S002")).Single(m => m.WorkId == "F1-ENG-20261012-Test");
+        Assert.Equal((41, "Much better"), (mark.Score, mark.Comment));
+    }
+
+    [Fact]
+    public async Task MarkSchedule_ShowsTheWorksAndMarksWithTheLevelsPass()
+    {
+        await LogInAsync();
+        var cut = Render<W.MarkSchedule>();
+        cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll("option").Count), Wait);
+
+        cut.Find("select").Change("F3-MAT");
+        cut.Find("#from").Change("2026-02-01");
+        cut.Find("#to").Change("2026-03-31");
+        cut.Find("form").Submit();
+
+        cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll("table.table-bordered tbody tr").Count), Wait);
+        Assert.Equal(["Assignments 1", "Exams 1"], cut.FindAll(".card tr").Select(r => string.Join(" ", Cells(r))));
+        Assert.Equal(["Topic|Statistics project|End of term 1 exam", "Type|Assignment|Exam", "Date|09/02/2026|30/03/2026",
+            "Possible Mark|30|100", "Highest Mark|27|82", "Lowest Mark|13|24", "Average Mark|18.8|55", "Student||"],
+            cut.FindAll("thead tr").Select(r => string.Join("|", r.QuerySelectorAll("th").Select(h => h.TextContent))));
+        var chisomo = cut.FindAll("table.table-bordered tbody tr").Single(r => Cells(r)[0] == "Chisomo Kamanga").QuerySelectorAll("td");
+        Assert.Equal(("13", "text-success"), (chisomo[1].TextContent, chisomo[1].ClassList.Last())); // 43%: a senior pass
+        Assert.Equal(("24", "text-danger"), (chisomo[2].TextContent, chisomo[2].ClassList.Last()));
+    }
+
+    [Fact]
+    public void IsPass_FromFiftyPercentAtJuniorAndFortyAtSenior()
+    {
+        Assert.True(Mark.IsPass(50, FormLevel.Junior));
+        Assert.False(Mark.IsPass(49.9, FormLevel.Junior));
+        Assert.True(Mark.IsPass(40, FormLevel.Senior));
+        Assert.False(Mark.IsPass(39.9, FormLevel.Senior));
+    }
+
+    [Theory]
+    [InlineData(null, 20, null)]
+    [InlineData(10, null, null)]
+    [InlineData(10, 0, null)]
+    [InlineData(2, 3, 67)] // rounded, not cut
+    public void GetPercentage_IsTheRoundedShareOrNull(int? score, int? possible, int? percentage) =>
+        Assert.Equal(percentage, Mark.GetPercentage(score, possible));
+
+    [Fact]
+    public void GenerateWorkId_NamesTheClassDateTypeAndMoment()
+    {
+        var post = new WorkPost { ClassId = "F1-MAT", Date = new DateTime(2026, 1, 15), Type = WorkType.Test };
+        var id = Work.GenerateWorkId(post);
+        Thread.Sleep(5);
+
+        Assert.Matches(@"^F1-MAT-20260115-Test-\d{9}$", id);
+        Assert.NotEqual(id, Work.GenerateWorkId(post)); // the same class, date and type a moment later
+    }
+}
