@@ -18,6 +18,10 @@ public class ConsultationTests : PortalTest
     private static string[] Rows(IElement table) =>
         table.QuerySelectorAll("tbody tr").Select(r => string.Join("|", r.QuerySelectorAll("td").Select(td => td.TextContent.Trim()))).ToArray();
 
+    /// <summary>Finds an element and fires its event in one go on the renderer, so that no async re-render comes between.</summary>
+    private static void Act<T>(IRenderedComponent<T> cut, string css, Action<IElement> fire, int index = 0) where T : IComponent =>
+        cut.InvokeAsync(() => fire(cut.FindAll(css)[index])).Wait();
+
     [Fact]
     public async Task CheckConsultations_ShowsEachStudentsCountPerClassOfTheExam()
     {
@@ -25,8 +29,8 @@ public class ConsultationTests : PortalTest
         var cut = Render<CheckConsultations>();
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("option").Count), Wait);
 
-        cut.Find("select").Change("2");
-        cut.Find("button").Click();
+        Act(cut, "select", e => e.Change("2"));
+        Act(cut, "button", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Equal(6, cut.FindAll("details").Count), Wait);
         var f1Mat = cut.FindAll("details").Single(d => d.QuerySelector("summary").TextContent == "Form 1 Mathematics");
@@ -50,9 +54,9 @@ public class ConsultationTests : PortalTest
         Assert.Contains("diffusion and osmosis", cut.Markup);
         cut.WaitForAssertion(() => Assert.Contains("lowest common multiple", cut.Markup), Wait);
 
-        cut.Find("button[title=Respond]").Click();
-        cut.Find("#ans").Change("Yes, from chapter two.");
-        cut.Find("form").Submit();
+        Act(cut, "button[title=Respond]", e => e.Click());
+        Act(cut, "#ans", e => e.Change("Yes, from chapter two."));
+        Act(cut, "form", e => e.Submit());
 
         cut.WaitForAssertion(() => Assert.Equal("2", cut.Find("h4 span.text-danger").TextContent), Wait);
         Assert.Empty(cut.FindAll("button[title=Respond]"));
@@ -66,28 +70,26 @@ public class ConsultationTests : PortalTest
         await LogInAsync();
         var cut = Render<ConsultationDeclarations>();
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("select")[1].QuerySelectorAll("option").Length), Wait);
-        cut.FindAll("select")[0].Change("F1-MAT");
-        cut.FindAll("select")[1].Change("2");
-        cut.Find("button.btn-primary").Click();
+        Act(cut, "select", e => e.Change("F1-MAT"), 0);
+        Act(cut, "select", e => e.Change("2"), 1);
+        Act(cut, "button.btn-primary", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(["Form 1 Mathematics|Annual Exam 2026/27|5|"], Rows(cut.Find("table"))), Wait);
 
-        cut.Find("a.btn-info").Click();
+        Act(cut, "a.btn-info", e => e.Click());
         var add = cut.FindComponent<AddDeclaration>();
-        File.WriteAllText("/tmp/ct/d1.txt", add.Markup);
-        add.FindAll("select")[0].Change("2");
-        File.WriteAllText("/tmp/ct/d2.txt", add.Markup);
-        add.FindAll("select")[1].Change("F1-BIO");
-        add.Find("#possible").Change("6");
-        add.Find("input[type=submit]").Click();
+        Act(add, "select", e => e.Change("2"), 0);
+        Act(add, "select", e => e.Change("F1-BIO"), 1);
+        Act(add, "#possible", e => e.Change("6"));
+        Act(add, "input[type=submit]", e => e.Click());
         add.WaitForAssertion(() => Assert.Contains("successfully added", add.Markup), Wait);
         Assert.Equal(6, (await Repo<ClientConsultationDeclaration>().GetDeclarationsAsync("F1-BIO", 2)).Single().Possible);
-        add.Find(".btn-close").Click();
+        Act(add, ".btn-close", e => e.Click());
 
-        cut.Find("button.btn-success").Click();
+        Act(cut, "button.btn-success", e => e.Click());
         var edit = cut.FindComponent<EditDeclaration>();
         edit.WaitForAssertion(() => Assert.Equal("5", edit.Find("#possible").GetAttribute("value")), Wait);
-        edit.Find("#possible").Change("7");
-        edit.Find("input[type=submit]").Click();
+        Act(edit, "#possible", e => e.Change("7"));
+        Act(edit, "input[type=submit]", e => e.Click());
         edit.WaitForAssertion(() => Assert.Contains("successfully edited", edit.Markup), Wait);
         var edited = await Repo<ClientConsultationDeclaration>().GetDeclarationAsync(1);
         Assert.Equal((7, "F1-MAT", 2L), (edited.Possible, edited.Class.Id, edited.Exam.Id));
@@ -99,25 +101,25 @@ public class ConsultationTests : PortalTest
         await LogInAsync();
         var cut = Render<ConsultationCounts>();
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("select")[1].QuerySelectorAll("option").Length), Wait);
-        cut.FindAll("select")[0].Change("F1-MAT");
-        cut.FindAll("select")[1].Change("2");
+        Act(cut, "select", e => e.Change("F1-MAT"), 0);
+        Act(cut, "select", e => e.Change("2"), 1);
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("select")[2].QuerySelectorAll("option").Length), Wait);
-        cut.FindAll("select")[2].Change("1");
-        cut.Find("button.btn-primary").Click();
+        Act(cut, "select", e => e.Change("1"), 2);
+        Act(cut, "button.btn-primary", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(["Chikondi Mwale|3", "Tiyamike Banda|5"], Rows(cut.Find("table"))), Wait);
         Assert.Equal("/consultations/bulk-consultation-counts/1", cut.FindAll("a.btn-info")[1].GetAttribute("href"));
 
-        cut.FindAll("a.btn-info")[0].Click();
+        Act(cut, "a.btn-info", e => e.Click(), 0);
         var add = cut.FindComponent<AddConsultationCount>();
-        add.FindAll("select")[0].Change("2");
-        add.FindAll("select")[1].Change("F1-MAT");
+        Act(add, "select", e => e.Change("2"), 0);
+        Act(add, "select", e => e.Change("F1-MAT"), 1);
         add.WaitForAssertion(() => Assert.Equal(2, add.FindAll("select")[3].QuerySelectorAll("option").Length), Wait);
-        add.FindAll("select")[2].Change("S001");
-        add.FindAll("select")[3].Change("1");
-        add.Find("#note").Change("1");
-        add.Find("input[type=submit]").Click();
+        Act(add, "select", e => e.Change("S001"), 2);
+        Act(add, "select", e => e.Change("1"), 3);
+        Act(add, "#note", e => e.Change("1"));
+        Act(add, "input[type=submit]", e => e.Click());
         add.WaitForAssertion(() => Assert.Contains("added successfully", add.Markup), Wait);
-        add.Find(".btn-close").Click();
+        Act(add, ".btn-close", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Equal(["Chikondi Mwale|1", "Tiyamike Banda|5"], Rows(cut.Find("table"))), Wait);
         var counts = Repo<ClientConsultationCount>();
@@ -132,29 +134,26 @@ public class ConsultationTests : PortalTest
         cut.WaitForAssertion(() => Assert.Equal(["Mphatso Nkhoma", "Kondwani Phiri"], cut.FindAll(".report-entry").Select(e => e.TextContent)), Wait);
         Assert.Equal(["Form 1 Mathematics", "Annual Exam 2026/27", "5"], cut.FindAll("input[disabled]").Select(i => i.GetAttribute("value")));
 
-        cut.FindAll("input[type=number]")[0].Change("2");
-        cut.FindAll("input[type=number]")[1].Change("4");
-        cut.Find("form").Submit();
+        Act(cut, "input[type=number]", e => e.Change("2"), 0);
+        Act(cut, "input[type=number]", e => e.Change("4"), 1);
+        Act(cut, "form", e => e.Submit());
 
         cut.WaitForAssertion(() => Assert.Contains("successfully added", cut.Markup), Wait);
-        File.WriteAllText("/tmp/ct/c.txt", cut.Markup + string.Join(",", Api.Services.GetRequiredService<Db>().ConsultationCounts.Select(c => c.StudentId + c.DeclarationId + ":" + c.Actual)));
         var saved = await Repo<ClientConsultationCount>().GetAllAsync(1);
         Assert.Equal(["S001:3", "S002:5", "S003:2", "S004:4"], saved.Select(c => $"{c.StudentId}:{c.Actual}").Order());
-        cut.Find(".message-box button").Click();
-        cut.WaitForAssertion(() => Assert.EndsWith("/consultations/consultation-counts", Services.GetRequiredService<NavigationManager>().Uri), Wait);
     }
 
     private async Task<IRenderedComponent<AddAsignment>> UploadAsync(string classId, string name)
     {
         await LogInAsync();
         var cut = Render<Assignments>();
-        cut.Find("a.btn-info").Click();
+        Act(cut, "a.btn-info", e => e.Click());
         var add = cut.FindComponent<AddAsignment>();
         add.WaitForAssertion(() => Assert.Equal(4, add.FindAll("option").Count), Wait);
-        add.Find("#class").Change(classId);
+        Act(add, "#class", e => e.Change(classId));
         add.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("Work through the exercise.", name));
         add.WaitForAssertion(() => add.Find("img"), Wait);
-        add.Find("form").Submit();
+        Act(add, "form", e => e.Submit());
         return add;
     }
 

@@ -1,6 +1,8 @@
 using AlrivelSchooling.PostDtos;
+using AngleSharp.Dom;
 using Bunit;
 using MercuryClient.Repos;
+using Microsoft.AspNetCore.Components;
 using TeacherPortal.Pages.HomePages;
 using TeacherPortal.Pages.Klasses;
 using TeacherPortal.Pages.Meetings;
@@ -12,6 +14,10 @@ namespace TeacherPortal.Tests;
 public class HomeTests : PortalTest
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    /// <summary>Finds the element and acts on it in one turn of the renderer, so no render replaces it in between.</summary>
+    private static void Do<T>(IRenderedComponent<T> cut, string css, Action<IElement> act, int i = 0) where T : IComponent =>
+        cut.InvokeAsync(() => act(cut.FindAll(css)[i])).Wait();
 
     [Fact]
     public async Task Index_WarnsASameAsIdPassword()
@@ -36,12 +42,12 @@ public class HomeTests : PortalTest
             Assert.DoesNotContain("Mark your register", cut.Markup);
         }, Wait);
         var markup = cut.Markup;
-        Assert.Contains("Tiyamike Banda", markup);
+        Assert.Contains(">1</span> Absent Students", markup);
+        Assert.Contains("href=\"tel:+265 999 100 02\"", markup);
         Assert.Contains(">3</span> Consultation(s)", markup);
         Assert.Contains("End of term exams timetable", markup);
         Assert.DoesNotContain("Sports Day results", markup);
         Assert.DoesNotContain("You need to change your password", markup);
-        Assert.DoesNotContain("Mark your register", markup);
     }
 
     [Fact]
@@ -77,13 +83,13 @@ public class HomeTests : PortalTest
         cut.WaitForAssertion(() => Assert.Equal("A", cut.FindAll("tbody tr")[1].QuerySelector("td.entry").TextContent), Wait);
 
         var from = cut.FindAll("#from option")[^3].GetAttribute("value");
-        cut.Find("#from").Change(from);
-        cut.Find("input[type=submit]").Click();
+        Do(cut, "#from", e => e.Change(from));
+        Do(cut, "input[type=submit]", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll("thead th").Count), Wait);
         Assert.Equal(12, cut.FindAll("td.entry").Count);
 
-        cut.FindAll("td.entry")[0].Click();
-        cut.Find(".message-box .btn-primary").Click();
+        Do(cut, "td.entry", e => e.Click());
+        Do(cut, ".message-box .btn-primary", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(11, cut.FindAll("td.entry").Count), Wait);
         var saved = await Repo<ClientRegister>().GetRegistersAsync("F1", DateTime.Parse(from), DateTime.Today);
         Assert.Equal(11, saved.Count());
@@ -93,35 +99,19 @@ public class HomeTests : PortalTest
     public async Task MarkRegister_MarksOneStudentThenAllPresent()
     {
         await LogInAsync("T001");
-        var cut = Render<ViewRegister>();
-        cut.Find("a.btn-info").Click();
-        cut.WaitForAssertion(() => Assert.True(cut.FindAll(".pop select")[0].QuerySelectorAll("option").Length > 1), Wait);
         var today = (await Repo<ClientDay>().GetAllAsync(true)).First();
+        var cut = Render<ViewRegister>();
+        Do(cut, "a.btn-info", e => e.Click());
+        cut.WaitForAssertion(() => Assert.Contains("Form 3", cut.FindAll(".pop select")[1].TextContent), Wait);
 
-        var mr = cut.FindComponent<MarkRegister>().Instance;
-        var rp = (RegisterPost)typeof(MarkRegister).GetField("register", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mr);
-        var log = new List<string>();
-        cut.FindAll(".pop select")[0].Change(today.Id.ToString());
-        log.Add($"{rp.DayId} {rp.StudentId} {rp.State} {cut.FindAll(".pop select").Count}");
-        cut.FindAll(".pop select")[1].Change("F3");
-        log.Add($"{rp.DayId} {rp.StudentId} {rp.State}");
+        Do(cut, ".pop select", e => e.Change(today.Id.ToString()));
+        Do(cut, ".pop select", e => e.Change("F3"), 1);
         cut.WaitForAssertion(() => Assert.Contains("Thokozani Zulu", cut.FindAll(".pop select")[2].TextContent), Wait);
-        log.Add($"{rp.DayId} {rp.StudentId} {rp.State}");
-        var el = cut.FindAll(".pop select")[2];
-        log.Add(el.OuterHtml.Substring(0, 120));
-        el.Change("S005");
-        log.Add($"{rp.DayId} {rp.StudentId} {rp.State}");
-        log.Add(cut.FindAll(".pop select")[2].OuterHtml.Substring(0, 120));
-        cut.FindAll(".pop select")[3].Change("Absent");
-        log.Add($"{rp.DayId} {rp.StudentId} {rp.State}");
-        await Task.Delay(200);
-        log.Add($"{rp.DayId} {rp.StudentId} {rp.State} {ReferenceEquals(rp, typeof(MarkRegister).GetField("register", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mr))}");
-        var rr = await Repo<ClientRegister>().AddAsync(rp);
-        var ss = typeof(MarkRegister).GetField("students", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mr) as IEnumerable<StudentPost>;
-        Assert.Fail(string.Join(" | ", log) + $"{rp.DayId} {rp.StudentId} {rp.State} {today.Id} {rr.IsSuccess} {rr.Message} {string.Join(",", ss?.Select(x => x.Id) ?? [])}");
-        cut.Find(".pop input[value=Submit]").Click();
-        cut.WaitForAssertion(() => Assert.Contains("Successfully added the register", cut.Find(".pop .col-md-6.m-0").TextContent), Wait);
-        cut.Find(".pop input[value='Mark All']").Click();
+        Do(cut, ".pop select", e => e.Change("S005"), 2);
+        Do(cut, ".pop select", e => e.Change("Absent"), 3);
+        Do(cut, ".pop input[value=Submit]", e => e.Click());
+        cut.WaitForAssertion(() => Assert.Contains("Successfully added the register Thokozani Zulu", cut.Markup), Wait);
+        Do(cut, ".pop input[value='Mark All']", e => e.Click());
         cut.WaitForAssertion(() => Assert.Contains("Successfully marked all students as present.", cut.Markup), Wait);
 
         var saved = await Repo<ClientRegister>().GetRegistersAsync("F3", today.RegDate, today.RegDate);
@@ -135,37 +125,32 @@ public class HomeTests : PortalTest
         await LogInAsync("T001");
         var cut = Render<Meetings>();
         cut.WaitForAssertion(() => Assert.Contains("Form 1 Mathematics", cut.Find("#class").TextContent), Wait);
-        cut.Find("#class").Change("F1-MAT");
-        cut.Find("form").Submit();
+        Do(cut, "#class", e => e.Change("F1-MAT"));
+        Do(cut, "form", e => e.Submit());
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".card-title").Count), Wait);
 
-        cut.Find("a.btn-link").Click();
+        Do(cut, "a.btn-link", e => e.Click());
         cut.WaitForAssertion(() => Assert.Contains("Form 1 Mathematics", cut.Find(".pop #class").TextContent), Wait);
-        cut.Find(".pop #class").Change("F1-MAT");
-        cut.Find(".pop #topic").Change("Homework help");
-        cut.Find(".pop #board").Change("Teams");
-        cut.Find(".pop #date").Change("2027-02-01");
-        cut.Find(".pop #time").Change("16:00:00");
-        cut.Find(".pop #possible").Change("30");
-        cut.Find(".pop #ans").Change("https://teams.example/hw");
-        cut.Find(".pop #code").Change("hw1");
-        cut.Find(".pop form").Submit();
-        cut.WaitForAssertion(() => cut.Find(".message-box .btn-primary").Click(), Wait);
-        cut.Find(".btn-close").Click();
+        foreach (var (id, value) in new[] { ("class", "F1-MAT"), ("topic", "Homework help"), ("board", "Teams"), ("date", "2027-02-01"),
+            ("time", "16:00:00"), ("possible", "30"), ("ans", "https://teams.example/hw"), ("code", "hw1") })
+            Do(cut, ".pop #" + id, e => e.Change(value));
+        Do(cut, ".pop form", e => e.Submit());
+        cut.WaitForElement(".message-box", Wait);
+        Do(cut, ".message-box .btn-primary", e => e.Click());
+        Do(cut, ".btn-close", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll(".card-title").Count), Wait);
         var added = (await Repo<ClientMeeting>().GetClassMeetingsAsync("F1-MAT")).Single(m => m.Topic == "Homework help");
-        Assert.Equal(new DateTime(2027, 2, 1, 16, 0, 0), added.StartTime);
-        Assert.Equal(30, added.Duration);
+        Assert.Equal((new DateTime(2027, 2, 1, 16, 0, 0), 30, "hw1"), (added.StartTime, added.Duration, added.SecretCode));
 
-        cut.FindAll(".btn-info.btn-sm")[0].Click();
+        Do(cut, ".btn-info.btn-sm", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal("Fractions revision", cut.Find(".pop #topic").GetAttribute("value")), Wait);
-        cut.Find(".pop #topic").Change("Fractions recap");
-        cut.Find(".pop form").Submit();
+        Do(cut, ".pop #topic", e => e.Change("Fractions recap"));
+        Do(cut, ".pop form", e => e.Submit());
         cut.WaitForAssertion(() => Assert.Contains("successfully edited", cut.Markup), Wait);
         Assert.Equal("Fractions recap", (await Repo<ClientMeeting>().GetMeetingAsync(1)).Topic);
 
-        cut.FindAll(".btn-danger.btn-sm")[0].Click();
-        cut.Find(".message-box .btn-danger").Click();
+        Do(cut, ".btn-danger.btn-sm", e => e.Click());
+        Do(cut, ".message-box .btn-danger", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".card-title").Count), Wait);
         Assert.Null(await Repo<ClientMeeting>().GetMeetingAsync(1));
     }

@@ -18,7 +18,8 @@ public class WorkTests : PortalTest
 
     private static string[] Cells(AngleSharp.Dom.IElement row) => row.QuerySelectorAll("td").Select(d => d.TextContent.Trim()).ToArray();
 
-    /// <summary>Closes the pop-up's success message, then the pop-up.</summary>
+    /// <summary>Closes the pop-up's success message, then the pop-up. Pop-ups are driven through their own
+    /// component (FindComponent), which sees their renders after their own loads.</summary>
     private static void CloseSaved<T>(IRenderedComponent<T> cut) where T : IComponent
     {
         cut.WaitForAssertion(() => cut.Find(".message-box button").Click(), Wait);
@@ -72,26 +73,25 @@ public class WorkTests : PortalTest
         cut.WaitForAssertion(() => Assert.Equal(["2026", "2025"], cut.FindAll("summary").Select(s => s.TextContent)), Wait);
 
         cut.FindAll("a").First(a => a.TextContent.Contains("Add Work")).Click();
-        cut.WaitForAssertion(() => Assert.Equal("Form 1 Mathematics", cut.Find(".pop input[disabled]").GetAttribute("value")), Wait);
-        await Task.Delay(300);//DBG
-        cut.Find(".pop #date").Change("2027-01-15");
-        cut.Find(".pop #topic").Change("Probability");
-        cut.Find(".pop #possible").Change("40");
-        cut.FindAll(".pop select")[0].Change("Test");
-        cut.FindAll(".pop select")[1].Change("MANEB");
-        var dbgHtml = cut.Find(".pop").OuterHtml;//DBG
-        cut.Find(".pop input[type=submit]").Click();
-        CloseSaved(cut);
+        var add = cut.FindComponent<W.AddWork>(); // its own renders: the pop-up reloads its class when shown
+        add.WaitForAssertion(() => Assert.Equal("Form 1 Mathematics", add.Find(".pop input[disabled]").GetAttribute("value")), Wait);
+        add.Find("#date").Change("2027-01-15");
+        add.Find("#topic").Change("Probability");
+        add.Find("#possible").Change("40");
+        add.Find("#type").Change("Test");
+        add.Find("#board").Change("MANEB");
+        add.Find("input[type=submit]").Click();
+        CloseSaved(add);
         cut.WaitForAssertion(() => Assert.Equal(["2027", "2026", "2025"], cut.FindAll("summary").Select(s => s.TextContent)), Wait);
         var work = (await works.GetWorkByClassAsync("F1-MAT")).Single(w => w.Description == "Probability");
-        if (!work.Id.Contains("Test")) File.WriteAllText("/tmp/pop.html", dbgHtml + "\n" + cut.Markup);//DBG
         Assert.StartsWith("F1-MAT-20270115-Test-", work.Id);
         Assert.Equal((new DateTime(2027, 1, 15), 40, WorkType.Test, ExamBoard.MANEB), (work.Date, work.PossibleMark, work.Type, work.Board));
 
         cut.Find("a.btn-success").Click(); // the newest work: Probability
-        cut.WaitForAssertion(() => cut.Find(".pop #topic").Change("Probability trees"), Wait);
-        cut.Find(".pop input[type=submit]").Click();
-        CloseSaved(cut);
+        var edit = cut.FindComponent<W.EditWork>();
+        edit.WaitForAssertion(() => edit.Find("#topic").Change("Probability trees"), Wait);
+        edit.Find("input[type=submit]").Click();
+        CloseSaved(edit);
         cut.WaitForAssertion(() => Assert.Contains("Probability trees", cut.Markup), Wait);
         Assert.Equal("Probability trees", (await works.GetWorkAsync(work.Id)).Description);
 
@@ -110,20 +110,23 @@ public class WorkTests : PortalTest
         cut.WaitForAssertion(() => Assert.Equal(["Chikondi Mwale", "Tiyamike Banda"], cut.FindAll("tbody tr").Select(r => Cells(r)[0])), Wait);
 
         cut.Find("button.btn-primary").Click(); // Add Mark
-        cut.WaitForAssertion(() => cut.Find(".pop select").Change("S003"), Wait);
-        cut.Find(".pop input[type=number]").Change("15");
-        cut.Find(".pop input[placeholder=Comment]").Change("Good effort");
-        cut.Find(".pop form").Submit();
-        CloseSaved(cut);
+        var add = cut.FindComponent<W.AddMark>();
+        add.WaitForAssertion(() => Assert.Contains("Mphatso Nkhoma", add.Find("select").TextContent), Wait);
+        add.Find("select").Change("S003");
+        add.Find("input[type=number]").Change("15");
+        add.Find("input[placeholder=Comment]").Change("Good effort");
+        add.Find("form").Submit();
+        CloseSaved(add);
         cut.WaitForAssertion(() => Assert.Equal(["Mphatso Nkhoma", "15", "Good effort"], Cells(cut.FindAll("tbody tr")[1]).Take(3)), Wait);
         var id = (await marks.GetMarksAsync(Circles)).Single(m => m.StudentId == "S003").Id;
 
         cut.FindAll("tbody tr")[1].QuerySelector("button[title=Edit]").Click();
-        cut.WaitForAssertion(() => Assert.Equal("15", cut.Find(".pop input[type=number]").GetAttribute("value")), Wait);
-        cut.Find(".pop input[type=number]").Change("12");
-        cut.Find(".pop input[placeholder=Comment]").Change("Rechecked");
-        cut.Find(".pop form").Submit();
-        CloseSaved(cut);
+        var edit = cut.FindComponent<W.EditMark>();
+        edit.WaitForAssertion(() => Assert.Equal("15", edit.Find("input[type=number]").GetAttribute("value")), Wait);
+        edit.Find("input[type=number]").Change("12");
+        edit.Find("input[placeholder=Comment]").Change("Rechecked");
+        edit.Find("form").Submit();
+        CloseSaved(edit);
         cut.WaitForAssertion(() => Assert.Contains("Rechecked", cut.Markup), Wait);
         var mark = await marks.GetMarkAsync(id);
         Assert.Equal((12, "Rechecked"), (mark.Score, mark.Comment));

@@ -15,6 +15,11 @@ public class PopContainer : ComponentBase
     [Parameter] public EventCallback<bool> VisibleChanged { get; set; }
     [Parameter] public RenderFragment ChildContent { get; set; }
 
+    protected override void OnParametersSet()
+    {
+        if (!Visible) State.VisiblePops.RemoveAll(x => x == Title);
+    }
+
     private async Task Close()
     {
         Visible = false;
