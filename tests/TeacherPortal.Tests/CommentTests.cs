@@ -12,8 +12,6 @@ namespace TeacherPortal.Tests;
 // Exam 2 is in progress. In F1, S004 Kondwani Phiri (70 in F1-MAT) has no subject comment, behaviour note or remark in it.
 public class CommentTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     /// <summary>Logs T001 in, renders the page, picks the values in its selects in turn and presses its show button.</summary>
     private async Task<IRenderedComponent<T>> Show<T>(params string[] picks) where T : IComponent
     {
@@ -28,9 +26,6 @@ public class CommentTests : PortalTest
     }
 
     /// <summary>Finds the element and acts on it in one turn of the renderer, so no render can replace it in between.</summary>
-    private static void Do<T>(IRenderedComponent<T> cut, string css, Action<IElement> act, int i = 0) where T : IComponent =>
-        cut.InvokeAsync(() => act(cut.FindAll(css)[i])).Wait();
-
     private static void Ok<T>(IRenderedComponent<T> cut) where T : IComponent
     {
         cut.WaitForElement(".message-box button", Wait);

@@ -13,15 +13,10 @@ namespace TeacherPortal.Tests;
 
 public class ConsultationTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     private static string[] Rows(IElement table) =>
         table.QuerySelectorAll("tbody tr").Select(r => string.Join("|", r.QuerySelectorAll("td").Select(td => td.TextContent.Trim()))).ToArray();
 
     /// <summary>Finds an element and fires its event in one go on the renderer, so that no async re-render comes between.</summary>
-    private static void Act<T>(IRenderedComponent<T> cut, string css, Action<IElement> fire, int index = 0) where T : IComponent =>
-        cut.InvokeAsync(() => fire(cut.FindAll(css)[index])).Wait();
-
     [Fact]
     public async Task CheckConsultations_ShowsEachStudentsCountPerClassOfTheExam()
     {
@@ -29,8 +24,8 @@ public class ConsultationTests : PortalTest
         var cut = Render<CheckConsultations>();
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("option").Count), Wait);
 
-        Act(cut, "select", e => e.Change("2"));
-        Act(cut, "button", e => e.Click());
+        Do(cut, "select", e => e.Change("2"));
+        Do(cut, "button", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Equal(6, cut.FindAll("details").Count), Wait);
         var f1Mat = cut.FindAll("details").Single(d => d.QuerySelector("summary").TextContent == "Form 1 Mathematics");
@@ -54,9 +49,9 @@ public class ConsultationTests : PortalTest
         Assert.Contains("diffusion and osmosis", cut.Markup);
         cut.WaitForAssertion(() => Assert.Contains("lowest common multiple", cut.Markup), Wait);
 
-        Act(cut, "button[title=Respond]", e => e.Click());
-        Act(cut, "#ans", e => e.Change("Yes, from chapter two."));
-        Act(cut, "form", e => e.Submit());
+        Do(cut, "button[title=Respond]", e => e.Click());
+        Do(cut, "#ans", e => e.Change("Yes, from chapter two."));
+        Do(cut, "form", e => e.Submit());
 
         cut.WaitForAssertion(() => Assert.Equal("2", cut.Find("h4 span.text-danger").TextContent), Wait);
         Assert.Empty(cut.FindAll("button[title=Respond]"));
@@ -70,26 +65,26 @@ public class ConsultationTests : PortalTest
         await LogInAsync();
         var cut = Render<ConsultationDeclarations>();
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("select")[1].QuerySelectorAll("option").Length), Wait);
-        Act(cut, "select", e => e.Change("F1-MAT"), 0);
-        Act(cut, "select", e => e.Change("2"), 1);
-        Act(cut, "button.btn-primary", e => e.Click());
+        Do(cut, "select", e => e.Change("F1-MAT"), 0);
+        Do(cut, "select", e => e.Change("2"), 1);
+        Do(cut, "button.btn-primary", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(["Form 1 Mathematics|Annual Exam 2026/27|5|"], Rows(cut.Find("table"))), Wait);
 
-        Act(cut, "a.btn-info", e => e.Click());
+        Do(cut, "a.btn-info", e => e.Click());
         var add = cut.FindComponent<AddDeclaration>();
-        Act(add, "select", e => e.Change("2"), 0);
-        Act(add, "select", e => e.Change("F1-BIO"), 1);
-        Act(add, "#possible", e => e.Change("6"));
-        Act(add, "input[type=submit]", e => e.Click());
+        Do(add, "select", e => e.Change("2"), 0);
+        Do(add, "select", e => e.Change("F1-BIO"), 1);
+        Do(add, "#possible", e => e.Change("6"));
+        Do(add, "input[type=submit]", e => e.Click());
         add.WaitForAssertion(() => Assert.Contains("successfully added", add.Markup), Wait);
         Assert.Equal(6, (await Repo<ClientConsultationDeclaration>().GetDeclarationsAsync("F1-BIO", 2)).Single().Possible);
-        Act(add, ".btn-close", e => e.Click());
+        Do(add, ".btn-close", e => e.Click());
 
-        Act(cut, "button.btn-success", e => e.Click());
+        Do(cut, "button.btn-success", e => e.Click());
         var edit = cut.FindComponent<EditDeclaration>();
         edit.WaitForAssertion(() => Assert.Equal("5", edit.Find("#possible").GetAttribute("value")), Wait);
-        Act(edit, "#possible", e => e.Change("7"));
-        Act(edit, "input[type=submit]", e => e.Click());
+        Do(edit, "#possible", e => e.Change("7"));
+        Do(edit, "input[type=submit]", e => e.Click());
         edit.WaitForAssertion(() => Assert.Contains("successfully edited", edit.Markup), Wait);
         var edited = await Repo<ClientConsultationDeclaration>().GetDeclarationAsync(1);
         Assert.Equal((7, "F1-MAT", 2L), (edited.Possible, edited.Class.Id, edited.Exam.Id));
@@ -101,25 +96,25 @@ public class ConsultationTests : PortalTest
         await LogInAsync();
         var cut = Render<ConsultationCounts>();
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("select")[1].QuerySelectorAll("option").Length), Wait);
-        Act(cut, "select", e => e.Change("F1-MAT"), 0);
-        Act(cut, "select", e => e.Change("2"), 1);
+        Do(cut, "select", e => e.Change("F1-MAT"), 0);
+        Do(cut, "select", e => e.Change("2"), 1);
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("select")[2].QuerySelectorAll("option").Length), Wait);
-        Act(cut, "select", e => e.Change("1"), 2);
-        Act(cut, "button.btn-primary", e => e.Click());
+        Do(cut, "select", e => e.Change("1"), 2);
+        Do(cut, "button.btn-primary", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(["Chikondi Mwale|3", "Tiyamike Banda|5"], Rows(cut.Find("table"))), Wait);
         Assert.Equal("/consultations/bulk-consultation-counts/1", cut.FindAll("a.btn-info")[1].GetAttribute("href"));
 
-        Act(cut, "a.btn-info", e => e.Click(), 0);
+        Do(cut, "a.btn-info", e => e.Click(), 0);
         var add = cut.FindComponent<AddConsultationCount>();
-        Act(add, "select", e => e.Change("2"), 0);
-        Act(add, "select", e => e.Change("F1-MAT"), 1);
+        Do(add, "select", e => e.Change("2"), 0);
+        Do(add, "select", e => e.Change("F1-MAT"), 1);
         add.WaitForAssertion(() => Assert.Equal(2, add.FindAll("select")[3].QuerySelectorAll("option").Length), Wait);
-        Act(add, "select", e => e.Change("S001"), 2);
-        Act(add, "select", e => e.Change("1"), 3);
-        Act(add, "#note", e => e.Change("1"));
-        Act(add, "input[type=submit]", e => e.Click());
+        Do(add, "select", e => e.Change("S001"), 2);
+        Do(add, "select", e => e.Change("1"), 3);
+        Do(add, "#note", e => e.Change("1"));
+        Do(add, "input[type=submit]", e => e.Click());
         add.WaitForAssertion(() => Assert.Contains("added successfully", add.Markup), Wait);
-        Act(add, ".btn-close", e => e.Click());
+        Do(add, ".btn-close", e => e.Click());
 
         cut.WaitForAssertion(() => Assert.Equal(["Chikondi Mwale|1", "Tiyamike Banda|5"], Rows(cut.Find("table"))), Wait);
         var counts = Repo<ClientConsultationCount>();
@@ -134,9 +129,9 @@ public class ConsultationTests : PortalTest
         cut.WaitForAssertion(() => Assert.Equal(["Mphatso Nkhoma", "Kondwani Phiri"], cut.FindAll(".report-entry").Select(e => e.TextContent)), Wait);
         Assert.Equal(["Form 1 Mathematics", "Annual Exam 2026/27", "5"], cut.FindAll("input[disabled]").Select(i => i.GetAttribute("value")));
 
-        Act(cut, "input[type=number]", e => e.Change("2"), 0);
-        Act(cut, "input[type=number]", e => e.Change("4"), 1);
-        Act(cut, "form", e => e.Submit());
+        Do(cut, "input[type=number]", e => e.Change("2"), 0);
+        Do(cut, "input[type=number]", e => e.Change("4"), 1);
+        Do(cut, "form", e => e.Submit());
 
         cut.WaitForAssertion(() => Assert.Contains("successfully added", cut.Markup), Wait);
         var saved = await Repo<ClientConsultationCount>().GetAllAsync(1);
@@ -147,13 +142,13 @@ public class ConsultationTests : PortalTest
     {
         await LogInAsync();
         var cut = Render<Assignments>();
-        Act(cut, "a.btn-info", e => e.Click());
+        Do(cut, "a.btn-info", e => e.Click());
         var add = cut.FindComponent<AddAsignment>();
         add.WaitForAssertion(() => Assert.Equal(4, add.FindAll("option").Count), Wait);
-        Act(add, "#class", e => e.Change(classId));
+        Do(add, "#class", e => e.Change(classId));
         add.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("Work through the exercise.", name));
         add.WaitForAssertion(() => add.Find("img"), Wait);
-        Act(add, "form", e => e.Submit());
+        Do(add, "form", e => e.Submit());
         return add;
     }
 

@@ -12,8 +12,6 @@ namespace TeacherPortal.Tests;
 
 public class ExamTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     /// <summary>The text of some markup, tags dropped and spaces collapsed.</summary>
     private static string Text(string html) => Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), @"\s+", " ");
 

@@ -13,12 +13,7 @@ namespace TeacherPortal.Tests;
 
 public class HomeTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     /// <summary>Finds the element and acts on it in one turn of the renderer, so no render replaces it in between.</summary>
-    private static void Do<T>(IRenderedComponent<T> cut, string css, Action<IElement> act, int i = 0) where T : IComponent =>
-        cut.InvokeAsync(() => act(cut.FindAll(css)[i])).Wait();
-
     [Fact]
     public async Task Index_WarnsASameAsIdPassword()
     {

@@ -1,7 +1,9 @@
+using AngleSharp.Dom;
 using AlrivelSchooling.Dtos;
 using Bunit;
 using MercuryClient;
 using MercuryClient.Repos;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using SchoolApi;
@@ -11,6 +13,8 @@ namespace TeacherPortal.Tests;
 /// <summary>Renders the portal's pages with the services Program.cs registers, against the API stand-in running in-process.</summary>
 public abstract class PortalTest : BunitContext
 {
+    protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
     protected readonly WebApplicationFactory<Db> Api = new();
 
     protected PortalTest()
@@ -21,6 +25,10 @@ public abstract class PortalTest : BunitContext
         Services.AddMercuryClient();
         State.BaseUrl = Api.Server.BaseAddress.ToString();
     }
+
+    /// <summary>Finds an element and fires its event in one step of the renderer, so that no re-render comes between.</summary>
+    protected static void Do<T>(IRenderedComponent<T> cut, string css, Action<IElement> act, int i = 0) where T : IComponent =>
+        cut.InvokeAsync(() => act(cut.FindAll(css)[i])).Wait();
 
     protected State State => Services.GetRequiredService<State>();
 

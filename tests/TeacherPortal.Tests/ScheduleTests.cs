@@ -12,8 +12,6 @@ namespace TeacherPortal.Tests;
 
 public class ScheduleTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
     [Fact]
     public async Task Timetable_ShowsTheWeekAndTheLoads()
     {

@@ -13,7 +13,6 @@ namespace TeacherPortal.Tests;
 // S002 has no mark in F1-ENG-20261012-Test. F1 is junior (pass 50%), F3 senior (pass 40%).
 public class WorkTests : PortalTest
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
     private const string Circles = "F1-MAT-20261207-Exercise";
 
     private static string[] Cells(AngleSharp.Dom.IElement row) => row.QuerySelectorAll("td").Select(d => d.TextContent.Trim()).ToArray();
