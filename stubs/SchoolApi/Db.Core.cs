@@ -25,6 +25,10 @@ public partial class Db
 
     public Student Student(string id) => Students.FirstOrDefault(s => s.Id == id);
 
+    public Teacher Teacher(string id) => Teachers.FirstOrDefault(t => t.Id == id);
+
+    public Exam Exam(long id) => Exams.FirstOrDefault(e => e.Id == id);
+
     /// <summary>A class with its form and subject.</summary>
     public ClassResult ClassResult(Class c) => c is null ? null : new()
     {

@@ -23,7 +23,7 @@ public partial class Db
             return [];
         var level = Form(klass.FormId).Level;
         var subject = Subjects.FirstOrDefault(s => s.Id == klass.SubjectId)?.Name;
-        var teacher = Teachers.FirstOrDefault(t => t.Id == klass.TeacherId)?.FormalName;
+        var teacher = Teacher(klass.TeacherId)?.FormalName;
         var declaration = ConsultationDeclarations.FirstOrDefault(d => d.ClassId == classId && d.ExamId == examId);
         var results = StudentsOfClass(classId).Where(s => s.IsActive).Select(s =>
         {
@@ -56,7 +56,7 @@ public partial class Db
     /// the behaviour notes, the class teacher's remark and the admin comment.</summary>
     public List<ReportCard> ReportCards(string formId, long examId)
     {
-        var exam = Exams.FirstOrDefault(e => e.Id == examId);
+        var exam = Exam(examId);
         var entries = Classes.Where(c => c.FormId == formId).SelectMany(c => ExamAnalysis(c.Id, examId)).Select(a => a.Entry).ToList();
         var cards = StudentsOfForm(formId).Where(s => s.IsActive).Select(s =>
         {

@@ -13,6 +13,10 @@ public partial class Db
 
     public Work Work(string id) => Works.FirstOrDefault(w => w.Id == id);
 
+    /// <summary>A student's marks in the works of a class.</summary>
+    public IEnumerable<MarkPost> MarksOf(string studentId, string classId) =>
+        Marks.Where(m => m.StudentId == studentId && Work(m.WorkId)?.ClassId == classId);
+
     /// <summary>The mark as a percentage of its work's possible mark.</summary>
     public int Percentage(MarkPost m) => Mark.GetPercentage(m.Score, Work(m.WorkId)?.PossibleMark) ?? 0;
 

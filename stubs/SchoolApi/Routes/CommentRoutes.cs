@@ -76,7 +76,7 @@ public static class CommentRoutes
     {
         ExamCommentResult Result(ExamComment r, Db db) => new()
         {
-            Id = r.Id, ExamId = r.ExamId, Exam = db.Exams.FirstOrDefault(e => e.Id == r.ExamId),
+            Id = r.Id, ExamId = r.ExamId, Exam = db.Exam(r.ExamId),
             StudentId = r.StudentId, Student = db.Student(r.StudentId), Comment = r.Comment
         };
         ExamComment Add(ExamCommentPost p, Db db)
@@ -129,7 +129,7 @@ public static class CommentRoutes
         api.MapGet("subject-comments/{id:long}", (long id, Db db) =>
             db.SubjectComments.FirstOrDefault(c => c.Id == id) is { } c ? Results.Ok(c) : Results.NotFound());
         api.MapGet("subject-comments/entries/{classId}/{examId:long}", (string classId, long examId, Db db) =>
-            db.Class(classId) is null || !db.Exams.Any(e => e.Id == examId) ? Results.NotFound() : Results.Ok(db.CommentEntries(classId, examId)));
+            db.Class(classId) is null || db.Exam(examId) is null ? Results.NotFound() : Results.Ok(db.CommentEntries(classId, examId)));
         api.MapPost("subject-comments", (SubjectExamCommentPost p, Db db) =>
         {
             if (!IsKnown(p, db))
@@ -157,7 +157,7 @@ public static class CommentRoutes
     }
 
     private static bool IsValid(Db db, string studentId, long examId, string text) =>
-        db.Student(studentId) is not null && db.Exams.Any(e => e.Id == examId) && !string.IsNullOrWhiteSpace(text);
+        db.Student(studentId) is not null && db.Exam(examId) is not null && !string.IsNullOrWhiteSpace(text);
 
     private static readonly IResult Invalid = Results.Text("Pick a student and an exam, and write the text.", statusCode: 400);
 }

@@ -38,8 +38,8 @@ public static class ConsultationRoutes
 
         api.MapGet("consultations/check/{examId:long}/{teacherId}", (Db db, long examId, string teacherId) =>
         {
-            var teacher = db.Teachers.FirstOrDefault(t => t.Id == teacherId);
-            if (teacher is null || !db.Exams.Any(e => e.Id == examId)) return Results.NotFound();
+            var teacher = db.Teacher(teacherId);
+            if (teacher is null || db.Exam(examId) is null) return Results.NotFound();
             return Results.Ok(db.Classes.Where(c => teacher.IsAdmin || c.TeacherId == teacherId).Select(c =>
             {
                 var declaration = db.ConsultationDeclarations.FirstOrDefault(d => d.ClassId == c.Id && d.ExamId == examId);
@@ -126,7 +126,7 @@ public static class ConsultationRoutes
     {
         Id = d.Id,
         Class = db.ClassResult(db.Class(d.ClassId)),
-        Exam = db.Exams.FirstOrDefault(e => e.Id == d.ExamId),
+        Exam = db.Exam(d.ExamId),
         Possible = d.Possible
     };
 

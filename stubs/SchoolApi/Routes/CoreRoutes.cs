@@ -11,7 +11,7 @@ public static class CoreRoutes
         api.MapPost("teachers/authenticate", (Teacher t, Db db) =>
             db.Teachers.Any(x => x.Id == t.Id && x.Password == t.Password) ? Results.Ok() : Results.Unauthorized());
         api.MapGet("teachers/{id}", (string id, Db db) =>
-            db.Teachers.FirstOrDefault(t => t.Id == id) is { } t ? Results.Ok(t) : Results.NotFound());
+            db.Teacher(id) is { } t ? Results.Ok(t) : Results.NotFound());
 
         api.MapGet("classes", (Db db) => db.Classes.Select(db.ClassResult));
         api.MapGet("classes/{id}", (string id, Db db) =>
@@ -32,7 +32,7 @@ public static class CoreRoutes
 
         api.MapGet("exams", (Db db) => db.Exams);
         api.MapGet("exams/{id:long}", (long id, Db db) =>
-            db.Exams.FirstOrDefault(e => e.Id == id) is { } e ? Results.Ok(e) : Results.NotFound());
+            db.Exam(id) is { } e ? Results.Ok(e) : Results.NotFound());
         api.MapGet("exams/in-progress", (Db db) => db.Exams.Where(e =>
             e.OpeningDate <= DateTime.Today && (e.ClosingDate is null || DateTime.Today <= e.ClosingDate)));
     }

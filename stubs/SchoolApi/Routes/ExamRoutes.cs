@@ -14,7 +14,7 @@ public static class ExamRoutes
         // Saving a class's papers in an exam replaces the ones it had; their weights must add up to 100 (or 0).
         api.MapPost("exam-tests", (List<ExamTestPost> posts, Db db) =>
         {
-            if (posts.Any(p => db.Work(p.WorkId) is null || !db.Exams.Any(e => e.Id == p.ExamId)))
+            if (posts.Any(p => db.Work(p.WorkId) is null || db.Exam(p.ExamId) is null))
                 return Results.Text("Unknown work or exam.", statusCode: 400);
             var groups = posts.GroupBy(p => (p.ExamId, db.Work(p.WorkId).ClassId)).ToList();
             if (groups.Any(g => g.Sum(p => p.Weight) is not (100 or 0)))
@@ -26,13 +26,13 @@ public static class ExamRoutes
         });
 
         api.MapGet("exam-analysis/{classId}/{examId:long}", (string classId, long examId, Db db) =>
-            db.Class(classId) is null || !db.Exams.Any(e => e.Id == examId) ? Results.NotFound() : Results.Ok(db.ExamAnalysis(classId, examId)));
+            db.Class(classId) is null || db.Exam(examId) is null ? Results.NotFound() : Results.Ok(db.ExamAnalysis(classId, examId)));
 
         api.MapGet("report-cards/{studentId}/{examId:long}", (string studentId, long examId, Db db) =>
-            db.Exams.Any(e => e.Id == examId) && db.ReportCards(db.Student(studentId)?.FormId, examId).FirstOrDefault(c => c.Student.Id == studentId) is { } card
+            db.Exam(examId) is not null && db.ReportCards(db.Student(studentId)?.FormId, examId).FirstOrDefault(c => c.Student.Id == studentId) is { } card
                 ? Results.Ok(card) : Results.NotFound());
 
         api.MapGet("report-cards/forms/{formId}/{examId:long}", (string formId, long examId, Db db) =>
-            db.Form(formId) is null || !db.Exams.Any(e => e.Id == examId) ? Results.NotFound() : Results.Ok(db.ReportCards(formId, examId)));
+            db.Form(formId) is null || db.Exam(examId) is null ? Results.NotFound() : Results.Ok(db.ReportCards(formId, examId)));
     }
 }

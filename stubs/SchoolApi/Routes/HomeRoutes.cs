@@ -76,7 +76,7 @@ public static class HomeRoutes
         new()
         {
             Id = n.Id, Headline = n.Headline, PostDate = n.PostDate, Name = n.Name,
-            Teacher = db.Teachers.FirstOrDefault(t => t.Id == n.TeacherId) is { } t
+            Teacher = db.Teacher(n.TeacherId) is { } t
                 ? new TeacherDto { Title = t.Title, FirstName = t.FirstName, LastName = t.LastName } : null
         };
 }

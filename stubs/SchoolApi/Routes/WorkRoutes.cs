@@ -63,8 +63,7 @@ public static class WorkRoutes
         api.MapGet("marks/work/{workId}", (string workId, Db db) =>
             db.Work(workId) is null ? Results.NotFound() : Results.Ok(db.Marks.Where(m => m.WorkId == workId).Select(db.MarkResult)));
         api.MapGet("marks/class/{classId}/student/{studentId}", (string classId, string studentId, Db db) =>
-            db.Class(classId) is null || db.Student(studentId) is null ? Results.NotFound() : Results.Ok(db.Marks
-                .Where(m => m.StudentId == studentId && db.Work(m.WorkId)?.ClassId == classId)
+            db.Class(classId) is null || db.Student(studentId) is null ? Results.NotFound() : Results.Ok(db.MarksOf(studentId, classId)
                 .Select(db.MarkResult)));
         api.MapGet("marks/students-without-marks/{workId}", (string workId, Db db) =>
         {
@@ -83,7 +82,7 @@ public static class WorkRoutes
                 return Results.NotFound();
             var level = db.Form(c.FormId).Level;
             return Results.Ok(db.StudentsOfClass(classId).Where(s => s.IsActive).OrderBy(s => s.FirstName).ThenBy(s => s.LastName)
-                .Select(s => (Student: s, Marks: db.Marks.Where(m => m.StudentId == s.Id && db.Work(m.WorkId)?.ClassId == classId).ToList()))
+                .Select(s => (Student: s, Marks: db.MarksOf(s.Id, classId).ToList()))
                 .Where(x => x.Marks.Count > 0)
                 .Select(x =>
                 {
