@@ -3,6 +3,7 @@ using System.Text.Json.Serialization;
 using AlrivelSchooling.Models;
 using AlrivelSchooling.Models.Enums;
 using AlrivelSchooling.ResultDtos;
+using AlrivelSchooling.Timesheet.Models;
 
 namespace SchoolApi;
 
@@ -19,8 +20,8 @@ public partial class Db : IJsonOnDeserialized
 
     public Day Today => Days[^1];
 
-    /// <summary>Makes the school days (the weekdays of the last three weeks, and today) and every student's
-    /// attendance on each day before today: the dates of registers can't sit in a seed file.</summary>
+    /// <summary>Makes the school days (the weekdays of the last three weeks, and today), every student's
+    /// attendance on each day before today and T001's clock-in today: such dates can't sit in a seed file.</summary>
     void IJsonOnDeserialized.OnDeserialized()
     {
         var today = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
@@ -38,5 +39,6 @@ public partial class Db : IJsonOnDeserialized
             }));
         for (var i = 0; i < Registers.Count; i++)
             Registers[i].Id = i + 1;
+        TimeRegisters.Add(new TimeRegister { Id = NextId(TimeRegisters, x => x.Id), TeacherId = "T001", ClockIn = today.AddHours(7.25) });
     }
 }

@@ -4,7 +4,6 @@ using System.Text;
 using AlrivelSchooling.Dtos;
 using AlrivelSchooling.Models.Enums;
 using AlrivelSchooling.PostDtos;
-using AlrivelSchooling.Timesheet.Models;
 using AlrivelSchooling.Timetable.Models;
 
 namespace SchoolApi.Routes;
@@ -13,13 +12,7 @@ public static class ScheduleRoutes
 {
     public static void MapScheduleRoutes(this IEndpointRouteBuilder api)
     {
-        // Today's clock-in of T001 cannot sit in the seed: it is made at start.
         var db = api.ServiceProvider.GetRequiredService<Db>();
-        db.TimeRegisters.Add(new TimeRegister
-        {
-            Id = Db.NextId(db.TimeRegisters, x => x.Id), TeacherId = "T001",
-            ClockIn = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified).AddHours(7.25)
-        });
 
         api.MapGet("timetable/entries/{type}/{id}", (TypeOfTable type, string id) =>
             Found(Entries(db, x => type == TypeOfTable.Teacher ? x.TeacherId == id : x.ClassId == id)));
