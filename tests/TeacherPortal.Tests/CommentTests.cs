@@ -25,7 +25,6 @@ public class CommentTests : PortalTest
         return cut;
     }
 
-    /// <summary>Finds the element and acts on it in one turn of the renderer, so no render can replace it in between.</summary>
     private static void Ok<T>(IRenderedComponent<T> cut) where T : IComponent
     {
         cut.WaitForElement(".message-box button", Wait);

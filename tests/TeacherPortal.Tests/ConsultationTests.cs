@@ -16,7 +16,6 @@ public class ConsultationTests : PortalTest
     private static string[] Rows(IElement table) =>
         table.QuerySelectorAll("tbody tr").Select(r => string.Join("|", r.QuerySelectorAll("td").Select(td => td.TextContent.Trim()))).ToArray();
 
-    /// <summary>Finds an element and fires its event in one go on the renderer, so that no async re-render comes between.</summary>
     [Fact]
     public async Task CheckConsultations_ShowsEachStudentsCountPerClassOfTheExam()
     {

@@ -13,7 +13,6 @@ namespace TeacherPortal.Tests;
 
 public class HomeTests : PortalTest
 {
-    /// <summary>Finds the element and acts on it in one turn of the renderer, so no render replaces it in between.</summary>
     [Fact]
     public async Task Index_WarnsASameAsIdPassword()
     {
