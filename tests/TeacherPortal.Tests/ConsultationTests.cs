@@ -146,7 +146,7 @@ public class ConsultationTests : PortalTest
         add.WaitForAssertion(() => Assert.Equal(4, add.FindAll("option").Count), Wait);
         Do(add, "#class", e => e.Change(classId));
         add.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("Work through the exercise.", name));
-        add.WaitForAssertion(() => add.Find("img"), Wait);
+        add.WaitForAssertion(() => Assert.Equal(name, add.Find("img").GetAttribute("alt")), Wait);
         Do(add, "form", e => e.Submit());
         return add;
     }

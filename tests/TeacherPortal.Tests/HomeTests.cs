@@ -2,7 +2,9 @@ using AlrivelSchooling.PostDtos;
 using AngleSharp.Dom;
 using Bunit;
 using MercuryClient.Repos;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Components;
+using SchoolApi;
 using TeacherPortal.Pages.HomePages;
 using TeacherPortal.Pages.Klasses;
 using TeacherPortal.Pages.Meetings;
@@ -42,6 +44,21 @@ public class HomeTests : PortalTest
         Assert.Contains("End of term exams timetable", markup);
         Assert.DoesNotContain("Sports Day results", markup);
         Assert.DoesNotContain("You need to change your password", markup);
+
+        for (var i = 0; i < 2; i++)
+        {
+            cut.FindAll("div").Last(x => x.TextContent.Trim() == "Add Class Work").Click();
+            cut.WaitForAssertion(() => Assert.Equal("Add Work", cut.Find(".pop h5").TextContent), Wait);
+            cut.Find(".btn-close").Click();
+            cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".pop")), Wait);
+        }
+
+        var db = Api.Services.GetRequiredService<Db>();
+        db.Consultations.Single(x => x.Id == 2).Answer = "Yes, from chapter two.";
+        db.Registers.Single(x => x.Day == db.Today && x.State == Attendance.Absent).State = Attendance.Present;
+        cut.FindAll("div").Last(x => x.TextContent.Trim() == "Refresh Dashboard").Click();
+        cut.WaitForAssertion(() => Assert.Contains(">2</span> Consultation(s)", cut.Markup), Wait);
+        Assert.DoesNotContain("Absent Students", cut.Markup);
     }
 
     [Fact]

@@ -104,6 +104,12 @@ public class ScheduleTests : PortalTest
         Assert.Equal("Tue 01 Dec 202607:2016:30", rows[^1]);
         Assert.Contains("/timesheet/request-time/0", cut.Markup);
         Assert.DoesNotContain("/timesheet/request-time/1", cut.Markup);
+
+        await LogInAsync("T002");
+        cut = Render<Logs>();
+        cut.WaitForAssertion(() => Assert.Contains(DateTime.Today.ToString("ddd dd MMM yyyy") + "07:3016:30", cut.Find("tbody tr").TextContent), Wait);
+        Assert.Contains("/timesheet/request-time/0", cut.Markup);
+        Assert.Contains("/timesheet/request-time/1", cut.Markup);
     }
 
     [Theory]

@@ -128,6 +128,8 @@ public partial class Index : ComponentBase
     private async void RefreshDash()
     {
         score = null;
+        State.Consultations = null;
+        State.AbsentStudents = null;
         await GetDashData();
     }
     private async void LogOut()
@@ -138,9 +140,16 @@ public partial class Index : ComponentBase
         await tr.LogOutAsync();
         mgr.NavigateTo("/login", false, false);
     }
-    private void AddTest()
+    private async void AddTest()
     {
         addTestVisible = true;
+        StateHasChanged();
+        State.VisiblePops.Add("Add Work");
+        while (State.VisiblePops.Contains("Add Work"))
+        {
+            await Task.Delay(1);
+        }
+        addTestVisible = false;
         StateHasChanged();
     }
 }

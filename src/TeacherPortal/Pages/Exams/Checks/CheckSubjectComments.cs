@@ -33,7 +33,7 @@ public class CheckSubjectComments : ComponentBase
     {
         __builder.OpenComponent<global::Microsoft.AspNetCore.Components.Web.PageTitle>(0);
         __builder.AddAttribute(1, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-            __builder2.AddContent(2, "Check Class Teacher Remarks");
+            __builder2.AddContent(2, "Check Subject Comments");
         }
         ));
         __builder.CloseComponent();
