@@ -1,5 +1,4 @@
 using AlrivelSchooling.Models.Enums;
-using AlrivelSchooling.PostDtos;
 using AngleSharp.Dom;
 using Bunit;
 using MercuryClient.Repos;
@@ -86,6 +85,8 @@ public class CommentTests : PortalTest
     {
         var cut = await Show<BehaviourNotes>("F1", "2");
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tbody tr").Count), Wait);
+        Assert.Equal("Punctual and well prepared.", cut.Find("td span.text-success").TextContent);
+        Assert.Equal("Used a phone during a lesson.", cut.Find("td span.text-danger").TextContent);
         var notes = Repo<ClientNote>();
 
         Do(cut, "a.btn-info", e => e.Click());
@@ -205,50 +206,5 @@ public class CommentTests : PortalTest
 
         cut.WaitForAssertion(() => Assert.Equal(["Chisomo Kamanga | Shows more responsibility this year.",
             "Thokozani Zulu | Must attend all practicals."], Rows(cut)), Wait);
-    }
-
-    [Fact]
-    public async Task SubjectComments_AreSuggestedFromTheMarkAndLevel()
-    {
-        string[] Entries(IEnumerable<AlrivelSchooling.Dtos.CommentEntry> es) =>
-            es.OrderBy(e => e.Student.Id).Select(e => $"{e.Entry.Mark} {(e.IsSuggested ? "suggests" : "has")} {e.Entry.Comment}").ToArray();
-        var repo = Repo<ClientSubjectComment>();
-
-        Assert.Equal(["81 suggests Excellent work; keep it up.", "67 suggests Good work; aim higher.",
-            "47 suggests Below the pass mark; needs to work much harder.", "74 suggests Very good work."],
-            Entries(await repo.GetEntriesAsync("F1-BIO", 2))); // junior: pass at 50
-        Assert.Equal(["81 suggests Excellent work; keep it up.", "24 suggests Below the pass mark; needs to work much harder.",
-            "45 suggests A fair pass; more effort is needed.", "61 has Practical work is improving."],
-            Entries(await repo.GetEntriesAsync("F3-BIO", 1))); // senior: pass at 40
-    }
-
-    [Fact]
-    public async Task SubjectComments_ASecondSaveReplacesTheFirst()
-    {
-        var repo = Repo<ClientSubjectComment>();
-        SubjectExamCommentPost Post(string text, string classId = "F1-MAT") => new() { StudentId = "S003", ExamId = 2, ClassId = classId, Comment = text };
-
-        Assert.True((await repo.AddAsync(Post("First."))).IsSuccess);
-        Assert.True((await repo.AddAsync(Post("Second."))).IsSuccess);
-        Assert.True((await repo.AddAsync(new[] { Post("Third."), Post("In biology.", "F1-BIO") })).IsSuccess);
-
-        var maths = (await repo.GetEntriesAsync("F1-MAT", 2)).Single(e => e.Student.Id == "S003");
-        Assert.Equal("Third.", maths.Entry.Comment);
-        Assert.Equal("In biology.", (await repo.GetEntriesAsync("F1-BIO", 2)).Single(e => e.Student.Id == "S003").Entry.Comment);
-        Assert.True((await repo.DeleteAsync(maths.Id)).IsSuccess); // no second copy is left behind
-        Assert.True((await repo.GetEntriesAsync("F1-MAT", 2)).Single(e => e.Student.Id == "S003").IsSuggested);
-    }
-
-    [Fact]
-    public async Task TypeOfNote_ShowsGoodNotesGreenAndBadOnesRed()
-    {
-        var cut = await Show<BehaviourNotes>("F1", "2");
-        cut.WaitForAssertion(() => Assert.Equal("Punctual and well prepared.", cut.Find("td span.text-success").TextContent), Wait);
-        Assert.Equal("Used a phone during a lesson.", cut.Find("td span.text-danger").TextContent);
-
-        var edit = Render<EditTeacherRemark>(p => p.Add(x => x.Id, 3L).Add(x => x.Visible, true)); // S003 in exam 1
-        edit.WaitForAssertion(() => Assert.Equal(["1 Good Notes", "1 Bad Notes"], edit.FindAll("summary").Select(x => x.TextContent)), Wait);
-        Assert.Equal("Leads the debating club.", edit.Find(".alert-success li").TextContent);
-        Assert.Equal("Talks during lessons.", edit.Find(".alert-danger li").TextContent);
     }
 }

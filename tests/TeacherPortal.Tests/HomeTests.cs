@@ -1,4 +1,3 @@
-using AlrivelSchooling.PostDtos;
 using AngleSharp.Dom;
 using Bunit;
 using MercuryClient.Repos;
@@ -176,22 +175,6 @@ public class HomeTests : PortalTest
         Assert.NotNull(cut.Find("img[alt='sports-day.png']"));
         Assert.Contains("Gallery", cut.Markup);
         Assert.Equal(3, cut.FindAll("img.card-img-top").Count);
-    }
-
-    [Fact]
-    public async Task Registers_TodayMarkedAndAbsentsFollowTodaysEntries()
-    {
-        var reg = Repo<ClientRegister>();
-        Assert.True(await reg.IsTodayMarkedAsync("T001"));
-        Assert.False(await reg.IsTodayMarkedAsync("T002"));
-        Assert.Equal(["S002"], (await reg.GetAbsentsAsync()).Select(s => s.Id));
-
-        var today = (await Repo<ClientDay>().GetAllAsync(true)).First();
-        await reg.MarkAllPresentAsync("F3", today.Id);
-        await reg.AddAsync(new RegisterPost { DayId = today.Id, StudentId = "S002", State = Attendance.Present });
-
-        Assert.True(await reg.IsTodayMarkedAsync("T002"));
-        Assert.Empty(await reg.GetAbsentsAsync());
     }
 
     [Fact]

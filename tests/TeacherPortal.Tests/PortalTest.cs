@@ -34,9 +34,15 @@ public abstract class PortalTest : BunitContext
 
     protected T Repo<T>() => Services.GetRequiredService<T>();
 
-    /// <summary>Logs a seeded teacher in, as the log-in page does.</summary>
-    protected async Task LogInAsync(string id = "T001") =>
-        State.Teacher = await Repo<ClientTeacher>().GetTeacherAsync(id);
+    private static readonly Dictionary<string, string> Passwords = new() { ["T001"] = "banda123", ["T002"] = "T002" };
+
+    /// <summary>Logs a seeded teacher in with their password, through the calls the log-in page makes.</summary>
+    protected async Task LogInAsync(string id = "T001")
+    {
+        var teachers = Repo<ClientTeacher>();
+        Assert.True(await teachers.AuthenticateAsync(id, Passwords[id]));
+        State.Teacher = await teachers.GetTeacherAsync(id);
+    }
 
     protected override void Dispose(bool disposing)
     {

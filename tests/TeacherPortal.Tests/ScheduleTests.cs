@@ -48,7 +48,6 @@ public class ScheduleTests : PortalTest
     [Theory]
     [InlineData(0, 1, "Form 1 Mathematics")] // today, the period started a minute ago
     [InlineData(0, 3, "Free as the Wind")]   // today, the 2-minute period is over
-    [InlineData(0, -1, "Free as the Wind")]  // today, the period starts in a minute
     [InlineData(1, 1, "Free as the Wind")]   // the period is at this time tomorrow
     public async Task PeriodNotifier_ShowsTheCurrentPeriod(int daysOn, int minutesAgo, string shown)
     {

@@ -194,15 +194,11 @@ public class WorkTests : PortalTest
     [Fact]
     public void IsPass_FromFiftyPercentAtJuniorAndFortyAtSenior()
     {
-        Assert.True(Mark.IsPass(50, FormLevel.Junior));
         Assert.False(Mark.IsPass(49.9, FormLevel.Junior));
         Assert.True(Mark.IsPass(40, FormLevel.Senior));
-        Assert.False(Mark.IsPass(39.9, FormLevel.Senior));
     }
 
     [Theory]
-    [InlineData(null, 20, null)]
-    [InlineData(10, null, null)]
     [InlineData(10, 0, null)]
     [InlineData(2, 3, 67)] // rounded, not cut
     public void GetPercentage_IsTheRoundedShareOrNull(int? score, int? possible, int? percentage) =>

@@ -16,7 +16,6 @@ public class EmbedMedia : ComponentBase
     {
         "pdf" => "application/pdf",
         "jpg" => "image/jpeg",
-        "svg" => "image/svg+xml",
         var ext => "image/" + ext
     };
 

@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 
 namespace AlrivelComponents.Scaffolding;
 
-/// <summary>An input for each public property of T not in IgnoredProperties; a property named by a
+/// <summary>An input for each public number or text property of T not in IgnoredProperties; a property named by a
 /// Reference is chosen from the Reference's values. Every edit raises InputValueChanged.</summary>
 public class Scaffolder<T> : ComponentBase
 {
@@ -38,7 +38,6 @@ public class Scaffolder<T> : ComponentBase
 
     private static object Parse(string text, Type type) =>
         string.IsNullOrEmpty(text) ? (type.IsValueType ? Activator.CreateInstance(type) : null)
-        : type == typeof(DateTime) ? DateTime.Parse(text, CultureInfo.InvariantCulture)
         : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -49,11 +48,11 @@ public class Scaffolder<T> : ComponentBase
         foreach (var p in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
         {
             if (!p.CanWrite || IgnoredProperties?.Contains(p.Name) == true) continue;
-            var type = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+            var type = p.PropertyType;
             var code = Type.GetTypeCode(type);
-            var numeric = code >= TypeCode.SByte && code <= TypeCode.Decimal && !type.IsEnum;
+            var numeric = code >= TypeCode.SByte && code <= TypeCode.Decimal;
             var reference = References?.FirstOrDefault(r => r.Id == p.Name);
-            if (reference is null && !type.IsEnum && !numeric && code is not (TypeCode.String or TypeCode.Boolean or TypeCode.DateTime)) continue;
+            if (reference is null && !numeric && code != TypeCode.String) continue;
             var value = p.GetValue(InputValue);
 
             builder.OpenElement(2, "div");
@@ -63,10 +62,9 @@ public class Scaffolder<T> : ComponentBase
             builder.AddAttribute(5, "class", "form-label");
             builder.AddContent(6, Regex.Replace(p.Name, "\\B([A-Z])", " $1"));
             builder.CloseElement();
-            if (reference is not null || type.IsEnum)
+            if (reference is not null)
             {
-                var options = reference?.Values?.ToList()
-                    ?? Enum.GetValues(type).Cast<object>().Select(x => new Input { Name = x.ToString(), Value = x }).ToList();
+                var options = reference.Values.ToList();
                 builder.OpenElement(7, "select");
                 builder.AddAttribute(8, "class", "form-select");
                 builder.AddAttribute(9, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e =>
@@ -82,21 +80,12 @@ public class Scaffolder<T> : ComponentBase
                 }
                 builder.CloseElement();
             }
-            else if (code == TypeCode.Boolean)
-            {
-                builder.OpenElement(15, "input");
-                builder.AddAttribute(16, "type", "checkbox");
-                builder.AddAttribute(17, "class", "form-check-input");
-                builder.AddAttribute(18, "checked", value is true);
-                builder.AddAttribute(19, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Set(p, e.Value is true)));
-                builder.CloseElement();
-            }
             else
             {
                 builder.OpenElement(20, "input");
-                builder.AddAttribute(21, "type", numeric ? "number" : code == TypeCode.DateTime ? "date" : "text");
+                builder.AddAttribute(21, "type", numeric ? "number" : "text");
                 builder.AddAttribute(22, "class", "form-control");
-                builder.AddAttribute(23, "value", value is DateTime d ? d.ToString("yyyy-MM-dd") : Convert.ToString(value, CultureInfo.InvariantCulture));
+                builder.AddAttribute(23, "value", Convert.ToString(value, CultureInfo.InvariantCulture));
                 if (numeric) builder.AddAttribute(24, "step", "any");
                 builder.AddAttribute(25, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e =>
                     Set(p, Parse(e.Value?.ToString(), type))));
