@@ -21,7 +21,7 @@ public partial class Db : IJsonOnDeserialized
     public Day Today => Days[^1];
 
     /// <summary>Makes the school days (the weekdays of the last three weeks, and today), every student's
-    /// attendance on each day before today, T001's clock-in today and T002's clock-in and clock-out: such dates can't sit in a seed file.</summary>
+    /// attendance on each day before today, T001's clock-in today, T002's clock-in and clock-out, and exam 2's closing date: such dates can't sit in a seed file.</summary>
     void IJsonOnDeserialized.OnDeserialized()
     {
         var today = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
@@ -40,6 +40,7 @@ public partial class Db : IJsonOnDeserialized
         for (var i = 0; i < Registers.Count; i++)
             Registers[i].Id = i + 1;
         TimeRegisters.Add(new TimeRegister { Id = NextId(TimeRegisters, x => x.Id), TeacherId = "T001", ClockIn = today.AddHours(7.25) });
+        Exam(2).ClosingDate = today.AddMonths(4);
         TimeRegisters.Add(new TimeRegister { Id = NextId(TimeRegisters, x => x.Id), TeacherId = "T002", ClockIn = today.AddHours(7.5), ClockOut = today.AddHours(16.5) });
     }
 }

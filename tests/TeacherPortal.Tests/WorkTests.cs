@@ -53,7 +53,7 @@ public class WorkTests : PortalTest
         var cut = Render<StudentMarks>(p => p.Add(x => x.Student, "S003").Add(x => x.Class, "F1-MAT"));
 
         cut.WaitForAssertion(() => Assert.Equal(6, cut.FindAll("table.table-hover tbody tr").Count), Wait);
-        Assert.StartsWith("Mphatso Nkhoma's", cut.Find("h3").TextContent); // the page never loads the class's name
+        Assert.Equal("Mphatso Nkhoma's Form 1 Mathematics Marks", cut.Find("h3").TextContent);
         var rows = cut.FindAll("table.table-hover tbody tr");
         Assert.Equal(("07/12/2026", "", "text-danger"), (Cells(rows[0])[0], Cells(rows[0])[4], rows[0].ClassName));
         Assert.Equal(["13/10/2025", "Number bases", "Exercise", "20", "10", "50", "Fair"], Cells(rows[5]));
