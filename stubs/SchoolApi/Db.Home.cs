@@ -40,7 +40,7 @@ public partial class Db : IJsonOnDeserialized
         for (var i = 0; i < Registers.Count; i++)
             Registers[i].Id = i + 1;
         TimeRegisters.Add(new TimeRegister { Id = NextId(TimeRegisters, x => x.Id), TeacherId = "T001", ClockIn = today.AddHours(7.25) });
-        Exam(2).ClosingDate = today.AddMonths(4);
         TimeRegisters.Add(new TimeRegister { Id = NextId(TimeRegisters, x => x.Id), TeacherId = "T002", ClockIn = today.AddHours(7.5), ClockOut = today.AddHours(16.5) });
+        Exam(2).ClosingDate = today.AddMonths(4);
     }
 }
