@@ -149,6 +149,34 @@ public class ExamTests : PortalTest
     }
 
     [Fact]
+    public async Task ClassResults_LoadsWhenTheClassIsPickedFirstAndReloadsForAnotherExam()
+    {
+        await LogInAsync("T001");
+        var cut = Render<ClassResults>();
+        Pick(cut, 1, "Form 1");
+        Pick(cut, 0, "End of Term 1 2026");
+        cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll("details").Count), Wait);
+
+        Pick(cut, 0, "Annual Exam 2026/27");
+        cut.WaitForAssertion(() => Assert.Contains("Exam: Annual Exam 2026/27", Text(cut.Markup)), Wait);
+        Assert.DoesNotContain("Exam: End of Term 1 2026", Text(cut.Markup));
+    }
+
+    [Fact]
+    public async Task ClassResults_AFailedLoadClearsTheBusyOverlay()
+    {
+        await LogInAsync("T001");
+        var cut = Render<ClassResults>();
+        Pick(cut, 0, "End of Term 1 2026");
+        cut.WaitForAssertion(() => Assert.Contains("Form 1", cut.FindAll("select")[1].TextContent), Wait);
+        Api.Dispose();
+        Pick(cut, 1, "Form 1");
+
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".busy-overlay")), Wait);
+        Assert.Contains("No report cards found.", cut.Markup);
+    }
+
+    [Fact]
     public async Task StudentResults_ShowsTheStudentsReportCard()
     {
         await LogInAsync("T001");

@@ -17,6 +17,7 @@ public class ClassResults : ComponentBase
     private IEnumerable<ReportCard>? reportCards;
     private IEnumerable<Form>? forms;
     private long examId;
+    private string formId = string.Empty;
 
     [Inject] private AlrivelSchooling.Dtos.State State { get; set; } = default!;
     [Inject] private ClientForm fom { get; set; } = default!;
@@ -276,22 +277,27 @@ public class ClassResults : ComponentBase
     private void GetExam(ChangeEventArgs e)
     {
         var value = e?.Value?.ToString();
-        if (!string.IsNullOrEmpty(value))
-        {
-            examId = long.Parse(value);
-        }
+        examId = string.IsNullOrEmpty(value) ? 0 : long.Parse(value);
+        GetForm(new ChangeEventArgs { Value = formId });
     }
 
     private async void GetForm(ChangeEventArgs e)
     {
         var value = e?.Value?.ToString();
+        formId = value;
         if (!string.IsNullOrEmpty(value) && examId > 0)
         {
-            var formId = value;
             busy = true;
             StateHasChanged();
 
-            reportCards = await report.GetReportCardsAsync(formId, examId);
+            try
+            {
+                reportCards = await report.GetReportCardsAsync(formId, examId);
+            }
+            catch (Exception)
+            {
+                reportCards = null;
+            }
 
             busy = false;
             StateHasChanged();
