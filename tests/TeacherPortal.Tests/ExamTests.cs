@@ -88,6 +88,21 @@ public class ExamTests : PortalTest
     }
 
     [Fact]
+    public async Task ExamPapers_AWorkMustBePickedBeforeItIsAdded()
+    {
+        await LogInAsync("T001");
+        var cut = RenderF1MathsPapers();
+
+        Pick(cut, 2, "End of term 1 exam");
+        cut.FindAll("select")[2].Change("");
+        cut.Find("input[type=number]").Change("50");
+        cut.Find("form").Submit();
+
+        Assert.Equal("Select a work to add.", cut.Find("p.text-danger").TextContent);
+        Assert.Single(cut.FindAll("button.btn-danger"));
+    }
+
+    [Fact]
     public async Task ExamAnalysis_ShowsPapersSymbolsMarksPositionsSummaryAndPdf()
     {
         await LogInAsync("T001");

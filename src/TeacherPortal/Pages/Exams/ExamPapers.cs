@@ -294,7 +294,7 @@ namespace TeacherPortal.Pages.Exams
             var json = e?.Value?.ToString();
             if (json is not null)
             {
-                currentEntry.Work = classWork?.Where(x => x.Id == json).First()!;
+                currentEntry.Work = classWork?.Where(x => x.Id == json).FirstOrDefault()!;
             }
         }
 
@@ -307,7 +307,11 @@ namespace TeacherPortal.Pages.Exams
         private void Add()
         {
             msg = "";
-            if (currentEntry.Weight > 0)
+            if (currentEntry.Work is null)
+            {
+                msg = "Select a work to add.";
+            }
+            else if (currentEntry.Weight > 0)
             {
                 if (!entries.Where(x => x.Work?.Id == currentEntry.Work?.Id).Any())
                 {
