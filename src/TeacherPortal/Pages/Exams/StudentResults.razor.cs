@@ -49,9 +49,17 @@ namespace TeacherPortal.Pages.Exams
             var item = e?.Value?.ToString();
             if (!string.IsNullOrEmpty(item))
             {
+                studentId = string.Empty;
                 busy = true;
                 StateHasChanged();
-                students = await std.GetStudentsByFormAsync(item);
+                try
+                {
+                    students = await std.GetStudentsByFormAsync(item);
+                }
+                catch (Exception)
+                {
+                    students = null;
+                }
                 busy = false;
                 StateHasChanged();
             }
