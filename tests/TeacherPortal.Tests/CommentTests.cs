@@ -37,6 +37,19 @@ public class CommentTests : PortalTest
         Do(cut, ".btn-close", e => e.Click());
     }
 
+    /// <summary>Opens the first row's edit pop-up and saves each text in turn there, closing each success message.</summary>
+    private static void EditFirstRow<T>(IRenderedComponent<T> cut, params string[] texts) where T : IComponent
+    {
+        Do(cut, "tbody tr button.btn-success", e => e.Click());
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.Find(".pop input[type=text]:not([disabled])").GetAttribute("value")), Wait);
+        foreach (var text in texts)
+        {
+            Do(cut, ".pop input[type=text]:not([disabled])", e => e.Change(text));
+            Do(cut, ".pop input[type=submit]", e => e.Click());
+            Ok(cut);
+        }
+    }
+
     private static string[] Rows<T>(IRenderedComponent<T> cut, string css = "tbody tr") where T : IComponent =>
         cut.FindAll(css).Select(r => string.Join(" | ", r.QuerySelectorAll("td").Take(2).Select(d => d.TextContent.Trim())).Trim()).ToArray();
 
@@ -81,6 +94,19 @@ public class CommentTests : PortalTest
     }
 
     [Fact]
+    public async Task SubjectComments_AFailedEditIsShown()
+    {
+        var cut = await Show<SubjectComments>("F1-MAT", "2");
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".subject-row button.btn-success").Count), Wait);
+        Do(cut, ".subject-row button.btn-success", e => e.Click());
+        cut.WaitForAssertion(() => Assert.Equal("A good start to the year.", cut.Find(".pop input[placeholder=Comment]").GetAttribute("value")), Wait);
+
+        Api.Dispose();
+        Do(cut, ".pop form", e => e.Submit());
+        cut.WaitForAssertion(() => cut.Find(".message-box .tone-danger"), Wait);
+    }
+
+    [Fact]
     public async Task BehaviourNotes_AddsEditsAndDeletesANote()
     {
         var cut = await Show<BehaviourNotes>("F1", "2");
@@ -116,6 +142,16 @@ public class CommentTests : PortalTest
         Do(cut, "tbody tr:nth-child(2) button.btn-danger", e => e.Click());
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tbody tr").Count), Wait);
         Assert.Empty(await notes.GetStudentNotesAsync("S004", 2));
+    }
+
+    [Fact]
+    public async Task BehaviourNotes_EditSavesTwiceInOneOpening()
+    {
+        var cut = await Show<BehaviourNotes>("F1", "2");
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tbody tr").Count), Wait);
+
+        EditFirstRow(cut, "Early every day.", "Early every day this term.");
+        Assert.Contains(await Repo<ClientNote>().GetBehaviourNotesAsync("F1", 2), n => n.Note == "Early every day this term.");
     }
 
     [Fact]
@@ -168,6 +204,20 @@ public class CommentTests : PortalTest
         Do(cut, "tbody tr:nth-child(2) button.btn-danger", e => e.Click());
         cut.WaitForAssertion(() => Assert.Single(Rows(cut)), Wait);
         Assert.Null(await remarks.GetExamCommentAsync(remark.Id));
+    }
+
+    [Fact]
+    public async Task TeacherRemarks_EditSavesTwiceInOneOpeningAndShowsAFailedSave()
+    {
+        var cut = await Show<TeacherRemarks>("F1", "2");
+        cut.WaitForAssertion(() => Assert.Single(Rows(cut)), Wait);
+
+        EditFirstRow(cut, "Works hard.", "Works hard and helps others.");
+        Assert.Equal("Works hard and helps others.", (await Repo<ClientExamComment>().GetExamCommentsAsync("F1", 2)).Single().Comment);
+
+        Api.Dispose();
+        Do(cut, ".pop input[type=submit]", e => e.Click());
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.Find(".pop p.text-danger").TextContent), Wait);
     }
 
     [Fact]

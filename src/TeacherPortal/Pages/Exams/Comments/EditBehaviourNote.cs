@@ -163,20 +163,30 @@ namespace TeacherPortal.Pages.Exams.Comments
         }
         async void Add()
         {
-            var result = await bNote.EditAsync(note);
-            if (result.IsSuccess)
+            try
             {
-                note = new BehaviourNotePost
-                    {
-                        Note = note.Note,
-                        StudentId = note.StudentId,
-                        Type = note.Type
-                    };
-                visible = true;
+                var result = await bNote.EditAsync(note);
+                if (result.IsSuccess)
+                {
+                    note = new BehaviourNotePost
+                        {
+                            Id = note.Id,
+                            Note = note.Note,
+                            ExamId = note.ExamId,
+                            StudentId = note.StudentId,
+                            Type = note.Type
+                        };
+                    msg = string.Empty;
+                    visible = true;
+                }
+                else
+                {
+                    msg = result.Message;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                msg = result.Message;
+                msg = ex.Message;
             }
             StateHasChanged();
         }

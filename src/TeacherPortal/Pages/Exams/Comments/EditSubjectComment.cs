@@ -87,22 +87,30 @@ namespace TeacherPortal.Pages.Exams.Comments
                     ClassId=subjectComment.ClassId,
                     Id = subjectComment.Id
                 };
-            var result = await com.EditAsync(comment);
-            if (result.IsSuccess)
+            try
             {
-                msg = "Successfully added the comment.";
-                comment = new()
-                    {
-                        Comment = comment.Comment,
-                        ExamId = comment.ExamId,
-                        StudentId = comment.StudentId,
-                        ClassId=comment.ClassId,
-                    };
-                type = MessageBox.MessageType.Success;
+                var result = await com.EditAsync(comment);
+                if (result.IsSuccess)
+                {
+                    msg = "Successfully added the comment.";
+                    comment = new()
+                        {
+                            Comment = comment.Comment,
+                            ExamId = comment.ExamId,
+                            StudentId = comment.StudentId,
+                            ClassId=comment.ClassId,
+                        };
+                    type = MessageBox.MessageType.Success;
+                }
+                else
+                {
+                    msg = result.Message;
+                    type = MessageBox.MessageType.Error;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                msg = result.Message;
+                msg = ex.Message;
                 type = MessageBox.MessageType.Error;
             }
             msgVisible = true;

@@ -47,20 +47,29 @@ namespace TeacherPortal.Pages.Exams.Comments
 
         async void Add()
         {
-            var res = await bNote.EditAsync(note);
-            if (res.IsSuccess)
+            try
             {
-                note = new ExamCommentPost()
+                var res = await bNote.EditAsync(note);
+                if (res.IsSuccess)
                 {
-                    Comment = note.Comment,
-                    StudentId = note.StudentId,
-                    ExamId = note.ExamId
-                };
-                visible = true;
+                    note = new ExamCommentPost()
+                    {
+                        Id = note.Id,
+                        Comment = note.Comment,
+                        StudentId = note.StudentId,
+                        ExamId = note.ExamId
+                    };
+                    msg = String.Empty;
+                    visible = true;
+                }
+                else
+                {
+                    msg = res.Message;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                msg = res.Message;
+                msg = ex.Message;
             }
             StateHasChanged();
         }
