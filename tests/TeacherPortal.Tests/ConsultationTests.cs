@@ -122,6 +122,21 @@ public class ConsultationTests : PortalTest
     }
 
     [Fact]
+    public async Task AddConsultationCount_LoadsTheDeclarationsWhenTheClassIsPickedFirst()
+    {
+        await LogInAsync();
+        var cut = Render<ConsultationCounts>();
+        Do(cut, "a.btn-info", e => e.Click(), 0);
+        var add = cut.FindComponent<AddConsultationCount>();
+        add.WaitForAssertion(() => Assert.Equal(2, add.FindAll("select")[0].QuerySelectorAll("option").Length), Wait);
+        Do(add, "select", e => e.Change("F1-MAT"), 1);
+        add.WaitForAssertion(() => Assert.Contains("Chikondi Mwale", add.FindAll("select")[2].TextContent), Wait);
+        Do(add, "select", e => e.Change("2"), 0);
+
+        add.WaitForAssertion(() => Assert.Equal(["", "1"], add.FindAll("select")[3].QuerySelectorAll("option").Select(o => o.GetAttribute("value"))), Wait);
+    }
+
+    [Fact]
     public async Task BulkConsultationCounts_SavesACountForEachStudentWithoutOne()
     {
         var cut = Render<BulkConsultationCounts>(p => p.Add(x => x.Id, 1L));

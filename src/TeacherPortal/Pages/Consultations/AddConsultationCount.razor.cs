@@ -41,7 +41,7 @@ public partial class AddConsultationCount
     }
     async void GetStudents(ChangeEventArgs e)
     {
-        var formId = e?.Value?.ToString();
+        formId = e?.Value?.ToString();
         if (!string.IsNullOrEmpty(formId))
         {
             busy = true;
@@ -56,7 +56,7 @@ public partial class AddConsultationCount
         }
         StateHasChanged();
     }
-    void GetExam(ChangeEventArgs e)
+    async Task GetExam(ChangeEventArgs e)
     {
         if (e is not null && e.Value is not null)
         {
@@ -65,6 +65,10 @@ public partial class AddConsultationCount
           {
               examId = parsed;
           }  
+        }
+        if (examId > 0 && !string.IsNullOrEmpty(formId))
+        {
+            declarations = await decl.GetDeclarationsAsync(formId, examId);
         }
        
         StateHasChanged();
