@@ -246,6 +246,8 @@ public class BulkConsultationCounts : ComponentBase
         {
             type = MessageBox.MessageType.Warning;
             msg = "One or more values couldn't be fetched.";
+            msgVisible = true;
+            StateHasChanged();
         }        
     }
 

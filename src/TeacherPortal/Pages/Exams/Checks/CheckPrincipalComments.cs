@@ -154,10 +154,7 @@ public class CheckConsultations : ComponentBase
     private void GetExam(ChangeEventArgs e)
     {
         var val = e?.Value?.ToString();
-        if (val != null && !String.IsNullOrEmpty(val))
-        {
-            examId = long.Parse(val);
-        }
+        examId = String.IsNullOrEmpty(val) ? 0 : long.Parse(val);
     }
 
     protected override async Task OnParametersSetAsync()

@@ -57,6 +57,7 @@ namespace TeacherPortal.Pages.Exams.Comments
                     StudentId = note.StudentId,
                     Type = note.Type
                 };
+                msg = string.Empty;
                 visible = true;
             }
             else

@@ -262,7 +262,10 @@ namespace TeacherPortal.Pages.Exams.Comments
         {
             var value = e?.Value?.ToString();
             if (!string.IsNullOrEmpty(value))
+            {
+                studentId = string.Empty;
                 students = await std.GetStudentsByFormAsync(value);
+            }
 
             StateHasChanged();
         }
@@ -277,8 +280,7 @@ namespace TeacherPortal.Pages.Exams.Comments
         private async void GetExam(ChangeEventArgs e)
         {
             var value = e?.Value?.ToString();
-            if (!string.IsNullOrEmpty(value))
-                examId = long.Parse(value);
+            examId = string.IsNullOrEmpty(value) ? 0 : long.Parse(value);
 
             await GetNotes();
             StateHasChanged();
@@ -309,6 +311,7 @@ namespace TeacherPortal.Pages.Exams.Comments
 
                     };
 
+                    msg = string.Empty;
                     visible = true;
 
                 }
