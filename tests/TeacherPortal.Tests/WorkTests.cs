@@ -2,6 +2,7 @@ using AlrivelSchooling.Models;
 using AlrivelSchooling.Models.Enums;
 using AlrivelSchooling.PostDtos;
 using Bunit;
+using Bunit.TestDoubles;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
 using TeacherPortal.Pages.Klasses;
@@ -32,6 +33,22 @@ public class WorkTests : PortalTest
         for (var i = 0; i < 200 && !nav.Uri.EndsWith(end); i++)
             await Task.Delay(50);
         Assert.EndsWith(end, nav.Uri);
+    }
+
+    /// <summary>Saves once to an address the API does not serve, then once with the API stopped: each failure is
+    /// shown, the busy overlay goes, and the page stays with the marks entered for another try.</summary>
+    private void AssertFailedSavesShownAndKept<T>(IRenderedComponent<T> cut) where T : IComponent
+    {
+        State.BaseUrl += "nowhere/";
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => cut.Find(".message-box .tone-warning"), Wait);
+        cut.Find(".message-box button").Click();
+
+        Api.Dispose();
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => cut.Find(".message-box .tone-danger"), Wait);
+        Assert.Empty(cut.FindAll(".busy-overlay"));
+        Assert.Empty(Services.GetRequiredService<BunitNavigationManager>().History);
     }
 
     [Fact]
@@ -154,6 +171,16 @@ public class WorkTests : PortalTest
     }
 
     [Fact]
+    public void AddBulkMarks_AFailedSaveIsShownAndKeepsThePage()
+    {
+        var cut = Render<W.AddBulkMarks>(p => p.Add(x => x.WorkId, Circles));
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".report-entry").Count), Wait);
+        cut.FindAll("form input[type=number]")[0].Change("18");
+
+        AssertFailedSavesShownAndKept(cut);
+    }
+
+    [Fact]
     public async Task AddStudentMarks_SavesTheMarksOfTheWorksLacking()
     {
         var cut = Render<W.AddStudentMarks>(p => p.Add(x => x.StudentId, "S002").Add(x => x.ClassId, "F1-ENG"));
@@ -167,6 +194,33 @@ public class WorkTests : PortalTest
         await AssertNavigatedTo("/student-marks/S002/F1-ENG");
         var mark = (await Repo<ClientMark>().GetMarksAsync("F1-ENG", "S002")).Single(m => m.WorkId == "F1-ENG-20261012-Test");
         Assert.Equal((41, "Much better"), (mark.Score, mark.Comment));
+    }
+
+    [Fact]
+    public async Task AddStudentMarks_SavesNoMarkForAWorkLeftBlank()
+    {
+        var essay = new WorkPost { Id = "F1-ENG-20261201-Exercise", ClassId = "F1-ENG", Date = new DateTime(2026, 12, 1), Description = "Essay", PossibleMark = 20 };
+        await Repo<ClientWork>().AddAsync(essay);
+        var cut = Render<W.AddStudentMarks>(p => p.Add(x => x.StudentId, "S002").Add(x => x.ClassId, "F1-ENG"));
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("form input[type=number]").Count), Wait);
+
+        cut.FindAll("form input[type=number]")[1].Change("41"); // the test; the essay is left blank
+        cut.Find("form").Submit();
+        cut.WaitForAssertion(() => cut.Find(".message-box .tone-success"), Wait);
+
+        var marks = await Repo<ClientMark>().GetMarksAsync("F1-ENG", "S002");
+        Assert.Contains(marks, m => m.WorkId == "F1-ENG-20261012-Test");
+        Assert.DoesNotContain(marks, m => m.WorkId == essay.Id);
+    }
+
+    [Fact]
+    public void AddStudentMarks_AFailedSaveIsShownAndKeepsThePage()
+    {
+        var cut = Render<W.AddStudentMarks>(p => p.Add(x => x.StudentId, "S002").Add(x => x.ClassId, "F1-ENG"));
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll("form input[type=number]")), Wait);
+        cut.Find("form input[type=number]").Change("41");
+
+        AssertFailedSavesShownAndKept(cut);
     }
 
     [Fact]

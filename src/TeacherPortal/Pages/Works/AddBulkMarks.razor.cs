@@ -130,18 +130,26 @@ public partial class AddBulkMarks : ComponentBase
                 })
                 .ToList();
 
-            var res = await mark.AddBulkAsync(new AlrivelSchooling.Dtos.WorkMarks{Posts = all});
-
-            if (res.IsSuccess)
+            try
             {
-                type = MessageBox.MessageType.Success;
-                msg = "Marks successfully added.";
+                var res = await mark.AddBulkAsync(new AlrivelSchooling.Dtos.WorkMarks{Posts = all});
 
+                if (res.IsSuccess)
+                {
+                    type = MessageBox.MessageType.Success;
+                    msg = "Marks successfully added.";
+
+                }
+                else
+                {
+                    type = MessageBox.MessageType.Warning;
+                    msg = res.Message;
+                }
             }
-            else
+            catch (Exception ex)
             {
-                type = MessageBox.MessageType.Warning;
-                msg = res.Message;
+                type = MessageBox.MessageType.Error;
+                msg = ex.Message;
             }
 
             busy = false;
@@ -153,7 +161,8 @@ public partial class AddBulkMarks : ComponentBase
                 await Task.Delay(1);
             }
 
-            mgr.NavigateTo($"/marks/{wek.Id}");
+            if (type == MessageBox.MessageType.Success)
+                mgr.NavigateTo($"/marks/{wek.Id}");
         }
         else
         {

@@ -198,23 +198,31 @@ namespace TeacherPortal.Pages.Works
             {
                 busy = true;
                 StateHasChanged();
-                var m = marks.Where(x => !String.IsNullOrEmpty(x.Work.Code)).Select(x => new MarkPost
+                var m = marks.Where(x => !String.IsNullOrEmpty(x.Work.Code) && x.BulkMark.Mark.HasValue).Select(x => new MarkPost
                 {
                     Comment = x.BulkMark.Comment,
                     Score = x.BulkMark.Mark ?? 0,
                     StudentId = x.Student.Id,
                     WorkId = x.BulkMark.WorkId,
                 }).ToList();
-                OperationResult result = await mark.AddBulkAsync(new AlrivelSchooling.Dtos.WorkMarks() { Posts = m });
-                if (result.IsSuccess)
+                try
                 {
-                    type = MessageBox.MessageType.Success;
-                    msg = "Marks successfully added.";
+                    OperationResult result = await mark.AddBulkAsync(new AlrivelSchooling.Dtos.WorkMarks() { Posts = m });
+                    if (result.IsSuccess)
+                    {
+                        type = MessageBox.MessageType.Success;
+                        msg = "Marks successfully added.";
+                    }
+                    else
+                    {
+                        type = MessageBox.MessageType.Warning;
+                        msg = result.Message;
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    type = MessageBox.MessageType.Warning;
-                    msg = result.Message;
+                    type = MessageBox.MessageType.Error;
+                    msg = ex.Message;
                 }
                 busy = false;
                 msgVisible = true;
@@ -224,7 +232,8 @@ namespace TeacherPortal.Pages.Works
                 {
                     await Task.Delay(1);
                 }
-                mgr.NavigateTo($"/student-marks/{StudentId}/{ClassId}",false,false);
+                if (type == MessageBox.MessageType.Success)
+                    mgr.NavigateTo($"/student-marks/{StudentId}/{ClassId}",false,false);
             }
             else
             {
