@@ -1,6 +1,7 @@
 using AlrivelSchooling.Models;
 using AlrivelSchooling.Models.Enums;
 using AlrivelSchooling.PostDtos;
+using AngleSharp.Html.Dom;
 using Bunit;
 using Bunit.TestDoubles;
 using MercuryClient.Repos;
@@ -115,6 +116,21 @@ public class WorkTests : PortalTest
         cut.WaitForAssertion(() => cut.Find(".message-box button.btn-primary").Click(), Wait); // Yes
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("summary").Count), Wait);
         Assert.Null(await works.GetWorkAsync(work.Id));
+    }
+
+    [Fact]
+    public async Task AddWorkAndEditWork_SaveOnTheFormsSubmitWhichABrowserHoldsBackWhileAFieldIsEmpty()
+    {
+        await LogInAsync();
+        var add = Render<W.AddWork>(p => p.Add(x => x.Visible, true)); // as on the home page: the class is picked
+        add.WaitForAssertion(() => Assert.Contains("Form 1 Mathematics", add.Find("select").TextContent), Wait);
+        var edit = Render<W.EditWork>(p => p.Add(x => x.Work, new WorkPost()).Add(x => x.Visible, true));
+
+        // A browser runs a submit button's click handler even when it then stops the submit for an empty required field.
+        Assert.True(((IHtmlSelectElement)add.Find("select")).Validity.IsValueMissing);
+        Assert.True(((IHtmlInputElement)add.Find("#topic")).Validity.IsValueMissing);
+        Assert.False(add.Find("input[type=submit]").HasAttribute("blazor:onclick"));
+        Assert.False(edit.Find("input[type=submit]").HasAttribute("blazor:onclick"));
     }
 
     [Fact]

@@ -86,6 +86,7 @@ namespace TeacherPortal.Pages.Works
             builder.AddComponentParameter(7, "class", "col-md-12");
             builder.AddComponentParameter(8, "Model", wek);
             builder.AddComponentParameter(9, "ChildContent", (RenderFragment<EditContext>)(context => RenderFields));
+            builder.AddComponentParameter(10, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, Add));
             builder.CloseComponent();
 
             builder.CloseElement();
@@ -116,6 +117,7 @@ namespace TeacherPortal.Pages.Works
             {
                 builder.OpenComponent<InputSelect<string>>(11);
                 builder.AddComponentParameter(12, "class", "form-select");
+                builder.AddComponentParameter(89, "required", true);
                 builder.AddComponentParameter(13, "Value", wek.ClassId);
                 builder.AddComponentParameter(14, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => wek.ClassId = value));
                 builder.AddComponentParameter(15, "ValueExpression", (Expression<Func<string>>)(() => wek.ClassId));
@@ -246,7 +248,6 @@ namespace TeacherPortal.Pages.Works
             builder.OpenElement(81, "input");
             builder.AddAttribute(82, "type", "submit");
             builder.AddAttribute(83, "value", "Submit");
-            builder.AddAttribute(84, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Add));
             builder.AddAttribute(85, "class", "btn btn-primary");
             builder.CloseElement();
             builder.OpenElement(86, "p");
@@ -285,6 +286,7 @@ namespace TeacherPortal.Pages.Works
             if (response.IsSuccess)
             {
                 visible = true;
+                msg = string.Empty;
                 wek = new WorkPost()
                 {
                     Board = wek.Board,

@@ -33,6 +33,7 @@ namespace TeacherPortal.Pages.Works
             if (result.IsSuccess)
             {
                 visible = true;
+                msg = string.Empty;
             }
             else
             {
