@@ -106,6 +106,18 @@ public class HomeTests : PortalTest
     }
 
     [Fact]
+    public async Task ViewRegister_ShowsTheStudentsOfTheClassNavigatedTo()
+    {
+        await LogInAsync("T001");
+        var cut = Render<ViewRegister>(p => p.Add(x => x.ClassId, "F1"));
+        cut.WaitForAssertion(() => Assert.Contains("Chikondi Mwale", cut.Find("tbody").TextContent), Wait);
+
+        cut.Render(p => p.Add(x => x.ClassId, "F3"));
+        cut.WaitForAssertion(() => Assert.Equal(["Chisomo Kamanga", "Limbani Chirwa", "Tamanda Gondwe", "Thokozani Zulu"],
+            cut.FindAll("tbody tr td:first-child").Select(x => x.TextContent).Order()), Wait);
+    }
+
+    [Fact]
     public async Task MarkRegister_MarksOneStudentThenAllPresent()
     {
         await LogInAsync("T001");

@@ -59,6 +59,7 @@ namespace TeacherPortal.Pages.Registers
             classForms =  classForms?.Where(x => x.IsActive).OrderBy(x => x.Name);
             days = await day.GetAllAsync(false);
             classId = ClassId;
+            students = null;
             await GetRegisters();
         }
         private (AlrivelSchooling.Models.Enums.State? state, long Id) GetState(string studentId, DateTime date)
