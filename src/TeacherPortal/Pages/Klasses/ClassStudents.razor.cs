@@ -81,6 +81,8 @@ public class ClassStudents: ComponentBase
     [Parameter] public string ID { get; set; } = default!;
     protected override async Task OnParametersSetAsync()
     {
+        loading = true;
+        students = null;
         klass = await subject.GetClassAsync(ID);
 
         if (klass != null)

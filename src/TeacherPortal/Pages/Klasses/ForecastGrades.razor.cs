@@ -68,6 +68,7 @@ public class ForecastGrades: ComponentBase
         {
             __builder.OpenComponent<global::AlrivelComponents.Components.NoData>(25);
             __builder.AddComponentParameter(26, "DetailData", "students");
+            __builder.AddComponentParameter(29, "Loading", busy);
             __builder.CloseComponent();
         }
         __builder.OpenComponent<global::AlrivelComponents.Components.Busy>(27);

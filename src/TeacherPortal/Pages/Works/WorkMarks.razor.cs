@@ -163,7 +163,7 @@ namespace TeacherPortal.Pages.Works
             builder.AddMarkupContent(15, "\r\n            ");
             AddReadOnlyField(builder, 16, "type", "Type", wek?.Type);
             builder.AddMarkupContent(17, "\r\n            ");
-            AddReadOnlyField(builder, 18, "type", "Board", wek?.Board);
+            AddReadOnlyField(builder, 18, "board", "Board", wek?.Board);
             builder.AddMarkupContent(19, "\r\n            ");
             builder.OpenElement(20, "button");
             builder.AddAttribute(21, "type", "button");
@@ -247,7 +247,7 @@ namespace TeacherPortal.Pages.Works
             builder.OpenElement(5, "input");
             builder.AddAttribute(6, "type", "text");
             builder.AddAttribute(7, "class", "form-control disabled");
-            builder.AddAttribute(8, "id", "class");
+            builder.AddAttribute(8, "id", labelFor);
             builder.AddAttribute(9, "value", value);
             builder.AddAttribute(10, "disabled");
             builder.CloseElement();
