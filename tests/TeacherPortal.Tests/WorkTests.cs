@@ -134,6 +134,20 @@ public class WorkTests : PortalTest
     }
 
     [Fact]
+    public async Task Works_AddWorkReopensRightAfterItIsClosed()
+    {
+        await LogInAsync();
+        var cut = Render<W.Works>(p => p.Add(x => x.Class, "F1-MAT"));
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("summary").Count), Wait);
+        AngleSharp.Dom.IElement AddLink() => cut.FindAll("a").First(a => a.TextContent.Contains("Add Work"));
+        AddLink().Click();
+        cut.WaitForAssertion(() => cut.Find(".pop"), Wait);
+
+        cut.InvokeAsync(() => { cut.Find(".btn-close").Click(); AddLink().Click(); }).Wait(); // before the page has reloaded its work
+        cut.WaitForAssertion(() => Assert.Equal("Add Work", cut.Find(".pop h5").TextContent), Wait);
+    }
+
+    [Fact]
     public async Task WorkMarks_AddsEditsAndDeletesAMark()
     {
         await LogInAsync();

@@ -25,6 +25,7 @@ namespace TeacherPortal.Pages.Works
         [Inject] private ClientWork work { get; set; } = default!;
         [Parameter] public string ClassId { get; set; } = string.Empty;
         [Parameter] public bool Visible { get; set; } = default!;
+        [Parameter] public EventCallback<bool> VisibleChanged { get; set; }
 
         private WorkPost wek = new()
         {
@@ -54,7 +55,7 @@ namespace TeacherPortal.Pages.Works
             builder.OpenComponent<PopContainer>(0);
             builder.AddComponentParameter(1, "Title", "Add Work");
             builder.AddComponentParameter(2, "Visible", Visible);
-            builder.AddComponentParameter(3, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool value) => Visible = value));
+            builder.AddComponentParameter(3, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool value) => VisibleChanged.InvokeAsync(Visible = value)));
             builder.AddComponentParameter(4, "ChildContent", (RenderFragment)(content =>
             {
                 content.OpenComponent<Authenticate>(0);
