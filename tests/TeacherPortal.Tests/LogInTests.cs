@@ -37,4 +37,17 @@ public class LogInTests : PortalTest
         cut.WaitForAssertion(() => Assert.Contains("Log in failed", cut.Find("p.text-danger").TextContent), TimeSpan.FromSeconds(10));
         Assert.False(State.IsUserLoggedIn);
     }
+
+    [Fact]
+    public void LogIn_UnreachableApiShowsTheError()
+    {
+        var cut = Render<LogIn>();
+        Api.Dispose(); // the school API cannot be reached
+        cut.Find("#id").Change("T001");
+        cut.Find("#pwd").Change("banda123");
+        cut.Find("input[type=submit]").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("Log in failed", cut.Find("p.text-danger").TextContent), TimeSpan.FromSeconds(10));
+        Assert.NotEmpty(cut.FindAll("input[type=submit]"));
+    }
 }

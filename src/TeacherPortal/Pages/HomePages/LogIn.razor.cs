@@ -134,26 +134,33 @@ public class LogIn : ComponentBase
 
         msg = string.Empty;
 
-        if (await repo.AuthenticateAsync(student.Id, student.Password))
+        try
         {
-            var kid = await repo.GetTeacherAsync(student.Id);
-           
-            if (kid is not null)
+            if (await repo.AuthenticateAsync(student.Id, student.Password))
             {
-                State.Teacher = kid;
-
-                if (remember)
+                var kid = await repo.GetTeacherAsync(student.Id);
+               
+                if (kid is not null)
                 {
-                    await repo.LogInAsync();
-                }
-            }
+                    State.Teacher = kid;
 
-            busy = false;
-            Navigate();
+                    if (remember)
+                    {
+                        await repo.LogInAsync();
+                    }
+                }
+
+                busy = false;
+                Navigate();
+            }
+            else
+            {
+                msg = "Log in failed. Check your credentials and try again.";
+            }
         }
-        else
+        catch (Exception x)
         {
-            msg = "Log in failed. Check your credentials and try again.";
+            msg = "Log in failed. " + x.Message;
         }
 
         busy = false;
