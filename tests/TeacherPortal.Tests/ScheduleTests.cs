@@ -71,6 +71,25 @@ public class ScheduleTests : PortalTest
     }
 
     [Fact]
+    public async Task PeriodNotifier_StopsCheckingWhenLeft()
+    {
+        await LogInAsync("T001");
+        var checks = 0;
+        State.TableEntries = new[] { new DayEntry() }.Where(_ => ++checks > 0);
+        var cut = Render<PeriodNotifier>();
+
+        cut.WaitForAssertion(() => Assert.Contains("Produce PDF", cut.Markup), Wait);
+        cut.Render(); // its parameters are set again
+        await Task.Delay(1500);
+        Assert.True(checks > 0);
+        await DisposeComponentsAsync(); // the teacher leaves the page
+        await Task.Delay(100);
+        var seen = checks;
+        await Task.Delay(1500);
+        Assert.Equal(seen, checks);
+    }
+
+    [Fact]
     public void GetDayofWeek_MapsEveryDay()
     {
         foreach (var day in Enum.GetValues<DayOfWeek>())

@@ -7,13 +7,14 @@ using PdfClient;
 
 namespace TeacherPortal.Pages.HomePages.Timetables;
 
-public class PeriodNotifier: ComponentBase
+public class PeriodNotifier: ComponentBase, IDisposable
 {
     private EntryDto? entryDto;
     private IEnumerable<TableClass>? classes;
     private IEnumerable<TableSubject>? subjects;
     private byte[]? data;
     private bool busy;
+    private System.Timers.Timer? timer;
     [Inject] ClientTimetable table { get; set; } = default!;
     [Inject] AlrivelSchooling.Dtos.State state { get; set; } = default!;
 
@@ -93,7 +94,8 @@ public class PeriodNotifier: ComponentBase
         {
             classes = await table.GetClassesAsync();
             subjects = await table.GetSubjectsAsync();
-            var timer = new System.Timers.Timer(1000);
+            timer?.Dispose();
+            timer = new System.Timers.Timer(1000);
             timer.Elapsed += CheckTimetable;
             timer.Start();
         }
@@ -129,6 +131,8 @@ public class PeriodNotifier: ComponentBase
 
         StateHasChanged();
     }
+
+    public void Dispose() => timer?.Dispose();
 
     DateTime GetEndDate(Period period) => period.StartTime.AddMinutes(periodLength);
 
