@@ -152,6 +152,17 @@ public class ConsultationTests : PortalTest
         Assert.Equal(["S001:3", "S002:5", "S003:2", "S004:4"], saved.Select(c => $"{c.StudentId}:{c.Actual}").Order());
     }
 
+    [Fact]
+    public void BulkConsultationCounts_RejectsACountThatIsNotAWholeNumber()
+    {
+        var cut = Render<BulkConsultationCounts>(p => p.Add(x => x.Id, 1L));
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("input[type=number]").Count), Wait);
+
+        Do(cut, "input[type=number]", e => e.Change("2.5"));
+
+        Assert.Equal("0", cut.Find("input[type=number]").GetAttribute("value"));
+    }
+
     private async Task<IRenderedComponent<AddAsignment>> UploadAsync(string classId, string name)
     {
         await LogInAsync();

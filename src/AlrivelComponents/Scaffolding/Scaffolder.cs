@@ -7,7 +7,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 namespace AlrivelComponents.Scaffolding;
 
 /// <summary>An input for each public number or text property of T not in IgnoredProperties; a property named by a
-/// Reference is chosen from the Reference's values. Every edit raises InputValueChanged.</summary>
+/// Reference is chosen from the Reference's values. Every edit raises InputValueChanged; a number its property cannot hold is
+/// rejected and the input shows the kept value again.</summary>
 public class Scaffolder<T> : ComponentBase
 {
     /// <summary>The values a property (Id = its name) is chosen from.</summary>
@@ -88,7 +89,11 @@ public class Scaffolder<T> : ComponentBase
                 builder.AddAttribute(23, "value", Convert.ToString(value, CultureInfo.InvariantCulture));
                 if (numeric) builder.AddAttribute(24, "step", "any");
                 builder.AddAttribute(25, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e =>
-                    Set(p, Parse(e.Value?.ToString(), type))));
+                {
+                    try { return Set(p, Parse(e.Value?.ToString(), type)); }
+                    catch (Exception x) when (x is FormatException or OverflowException) { return Task.CompletedTask; }
+                }));
+                builder.SetUpdatesAttributeName("value");
                 builder.CloseElement();
             }
             builder.CloseElement();
