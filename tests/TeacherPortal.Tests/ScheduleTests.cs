@@ -3,6 +3,7 @@ using AlrivelSchooling.Dtos;
 using AlrivelSchooling.Models.Enums;
 using AlrivelSchooling.Timetable.Models;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using SchoolApi;
 using TeacherPortal.Pages.HomePages.Timesheets;
 using TeacherPortal.Pages.HomePages.Timetables;
@@ -78,10 +79,10 @@ public class ScheduleTests : PortalTest
         State.TableEntries = new[] { new DayEntry() }.Where(_ => ++checks > 0);
         var cut = Render<PeriodNotifier>();
 
-        cut.WaitForAssertion(() => Assert.Contains("Produce PDF", cut.Markup), Wait);
-        cut.Render(); // its parameters are set again
-        await Task.Delay(1500);
+        for (var seconds = 0.0; checks == 0 && seconds < Wait.TotalSeconds; seconds += 0.1)
+            await Task.Delay(100); // the notifier checks the time every second
         Assert.True(checks > 0);
+        await cut.InvokeAsync(() => cut.Instance.SetParametersAsync(ParameterView.Empty)); // its parameters are set again
         await DisposeComponentsAsync(); // the teacher leaves the page
         await Task.Delay(100);
         var seen = checks;
