@@ -80,7 +80,7 @@ namespace TeacherPortal.Pages.HomePages.Timesheets
             builder.AddComponentParameter(37, "ValueExpression", (Expression<Func<int>>)(() => hour));
             builder.AddComponentParameter(38, "ChildContent", (RenderFragment)(options =>
             {
-                for (int h = 1; h <= 23; h++)
+                for (int h = 0; h <= 23; h++)
                 {
                     string text = h < 10 ? $"0{h}" : h.ToString();
                     options.OpenElement(39, "option");
@@ -155,7 +155,7 @@ namespace TeacherPortal.Pages.HomePages.Timesheets
             msg = null;
             if (Register is not null)
             {
-                var date = Type == 0 ? DateOnly.FromDateTime(Register.ClockIn) : DateOnly.FromDateTime(Register.ClockOut.Value);
+                var date = Type == 0 ? DateOnly.FromDateTime(Register.ClockIn) : DateOnly.FromDateTime(Register.ClockOut ?? Register.ClockIn);
                 var time = new TimeOnly(hour, min);
                 var timeString = new DateTime(date, time);
                 request = new TimeRequestPost

@@ -119,7 +119,7 @@ public class TableEntry : ComponentBase
                     if (TableType == TypeOfTable.Class || TableType == TypeOfTable.Teacher)
                         value += $"{x.Allocation?.SubjectId} {x.Allocation?.TeacherId} ";
                     else
-                        value += $"{x.Allocation?.SubjectId} {Classes?.FirstOrDefault(y => y.Id == x.Allocation?.ClassId)?.Description}";
+                        value += $"{x.Allocation?.SubjectId} {Classes?.FirstOrDefault(y => y.Id == x.Allocation?.ClassId)?.Description} ";
                 }
             }
             else
