@@ -132,7 +132,7 @@ public class AddMeeting : ComponentBase
         }));
         form.CloseComponent();
         form.AddMarkupContent(61, "\r\n                ");
-        form.AddMarkupContent(62, "<label for=\"type\">Type</label>");
+        form.AddMarkupContent(62, "<label for=\"board\">Type</label>");
         form.CloseElement();
 
         form.AddMarkupContent(63, "\r\n            ");
@@ -167,7 +167,7 @@ public class AddMeeting : ComponentBase
         form.SetUpdatesAttributeName("value");
         form.CloseElement();
         form.AddMarkupContent(88, "\r\n                ");
-        form.AddMarkupContent(89, "<label for=\"date\">Start Time</label>");
+        form.AddMarkupContent(89, "<label for=\"time\">Start Time</label>");
         form.CloseElement();
         form.CloseElement();
 
@@ -225,7 +225,7 @@ public class AddMeeting : ComponentBase
         form.SetUpdatesAttributeName("value");
         form.CloseElement();
         form.AddMarkupContent(133, "\r\n                ");
-        form.AddMarkupContent(134, "<label for=\"tcode\">Secret Code</label>");
+        form.AddMarkupContent(134, "<label for=\"code\">Secret Code</label>");
         form.CloseElement();
 
         form.AddMarkupContent(135, "\r\n            ");
@@ -254,6 +254,7 @@ public class AddMeeting : ComponentBase
         var response = await meeting.AddAsync(wek);
         if (response.IsSuccess)
         {
+            msg = string.Empty;
             visible = true;
         }
         else

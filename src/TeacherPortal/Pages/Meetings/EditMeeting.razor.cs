@@ -45,7 +45,7 @@ namespace TeacherPortal.Pages.Meetings
             DateTime dateTime = dateonly + timepart;
             wek.StartTime = dateTime;
             bool pass = (await meeting.EditAsync(wek)).IsSuccess;
-            if (pass) { visible = true; } else { msg = "Failed to edit the meeting."; }
+            if (pass) { msg = string.Empty; visible = true; } else { msg = "Failed to edit the meeting."; }
             StateHasChanged();
         }
         bool visible;
