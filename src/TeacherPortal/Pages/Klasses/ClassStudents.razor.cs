@@ -72,7 +72,7 @@ public class ClassStudents: ComponentBase
         else
         {
             __builder.OpenComponent<global::AlrivelComponents.Components.Busy>(29);
-            __builder.AddComponentParameter(30, "Inline", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(true));
+            __builder.AddComponentParameter(30, "Inline", true);
             __builder.AddComponentParameter(31, "Text", "Getting students...");
             __builder.CloseComponent();
         }

@@ -39,7 +39,7 @@ public class ForecastGrades: ComponentBase
             __builder.OpenElement(9, "tbody");
             foreach (var item in entries)
             {
-                var bg = item.Entry.IsPass ? "text-success" : "text-danger";
+                var color = item.Entry.IsPass ? "text-success" : "text-danger";
                 __builder.OpenElement(10, "tr");
                 __builder.OpenElement(11, "td");
                 __builder.AddContent(12, item.Student.FullName);
@@ -50,12 +50,12 @@ public class ForecastGrades: ComponentBase
                 __builder.CloseElement();
                 __builder.AddMarkupContent(16, "\r\n                    ");
                 __builder.OpenElement(17, "td");
-                __builder.AddAttribute(18, "class", "text-center " + bg);
+                __builder.AddAttribute(18, "class", "text-center " + color);
                 __builder.AddContent(19, item.Entry.Mark);
                 __builder.CloseElement();
                 __builder.AddMarkupContent(20, "\r\n                    ");
                 __builder.OpenElement(21, "td");
-                __builder.AddAttribute(22, "class", "fw-bold text-center " + bg);
+                __builder.AddAttribute(22, "class", "fw-bold text-center " + color);
                 __builder.AddAttribute(23, "style", "font-size: larger");
                 __builder.AddContent(24, item.Entry.Symbol);
                 __builder.CloseElement();
@@ -72,7 +72,7 @@ public class ForecastGrades: ComponentBase
             __builder.CloseComponent();
         }
         __builder.OpenComponent<global::AlrivelComponents.Components.Busy>(27);
-        __builder.AddComponentParameter(28, "Visible", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(busy));
+        __builder.AddComponentParameter(28, "Visible", busy);
         __builder.CloseComponent();
     }
 

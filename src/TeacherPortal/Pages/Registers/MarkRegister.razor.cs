@@ -23,8 +23,7 @@ public partial class MarkRegister
     {
         if (State.IsAdmin)
         {
-            var fs = await form.GetAllAsync();
-            classForms = fs?.Select(x => (Form)x);
+            classForms = (await form.GetAllAsync())?.Select(x => (Form)x);
         }
         else
             classForms = await form.GetLocalFormsAsync(State.Id);

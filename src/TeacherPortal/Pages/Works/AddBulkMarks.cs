@@ -56,7 +56,7 @@ public partial class AddBulkMarks : ComponentBase
         __builder.AddAttribute(31, "type", "text");
         __builder.AddAttribute(32, "class", "form-control disabled");
         __builder.AddAttribute(33, "id", "class");
-        __builder.AddAttribute(34, "value", wek.Date.ToString("dd/MM/yyyy"));
+        __builder.AddAttribute(34, "value", currentWork.Date.ToString("dd/MM/yyyy"));
         __builder.AddAttribute(35, "disabled");
         __builder.AddAttribute(36, "b-62lihhi6k0");
         __builder.CloseElement();
@@ -75,7 +75,7 @@ public partial class AddBulkMarks : ComponentBase
         __builder.AddAttribute(47, "type", "text");
         __builder.AddAttribute(48, "class", "form-control disabled");
         __builder.AddAttribute(49, "id", "class");
-        __builder.AddAttribute(50, "value", wek.Description);
+        __builder.AddAttribute(50, "value", currentWork.Description);
         __builder.AddAttribute(51, "disabled");
         __builder.AddAttribute(52, "b-62lihhi6k0");
         __builder.CloseElement();
@@ -94,7 +94,7 @@ public partial class AddBulkMarks : ComponentBase
         __builder.AddAttribute(63, "type", "text");
         __builder.AddAttribute(64, "class", "form-control disabled");
         __builder.AddAttribute(65, "id", "class");
-        __builder.AddAttribute(66, "value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(wek.PossibleMark));
+        __builder.AddAttribute(66, "value", currentWork.PossibleMark);
         __builder.AddAttribute(67, "disabled");
         __builder.AddAttribute(68, "b-62lihhi6k0");
         __builder.CloseElement();
@@ -108,8 +108,8 @@ public partial class AddBulkMarks : ComponentBase
             __builder.OpenComponent<Microsoft.AspNetCore.Components.Forms.EditForm>(71);
             __builder.AddComponentParameter(72, "FormName", "form");
             __builder.AddComponentParameter(73, "Enhance", true);
-            __builder.AddComponentParameter(74, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(wek));
-            __builder.AddComponentParameter(75, "OnValidSubmit", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<Microsoft.AspNetCore.Components.Forms.EditContext>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Forms.EditContext>(this, AddAll)));
+            __builder.AddComponentParameter(74, "Model", currentWork);
+            __builder.AddComponentParameter(75, "OnValidSubmit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Forms.EditContext>(this, AddAll));
             __builder.AddAttribute(76, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (__builder2) => {
                 __builder2.AddMarkupContent(77, "<div class=\"text-center m-1\" b-62lihhi6k0><button type=\"submit\" class=\"btn btn-primary\" b-62lihhi6k0>\r\n                Save\r\n            </button></div>");
                 foreach (var x in marks)
@@ -129,13 +129,13 @@ public partial class AddBulkMarks : ComponentBase
                     __builder2.CloseElement();
                     __builder2.AddMarkupContent(89, "\r\n                ");
                     __builder2.OpenComponent<AddBulkMark>(90);
-                    __builder2.AddComponentParameter(91, "Comment", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(x.BulkMark.Comment));
-                    __builder2.AddComponentParameter(92, "Mark", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int?>(x.BulkMark.Mark));
-                    __builder2.AddComponentParameter(93, "StudentId", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(x.Student.Id));
-                    __builder2.AddComponentParameter(94, "PossibleMark", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(wek.PossibleMark));
-                    __builder2.AddComponentParameter(95, "WorkId", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(wek.Id));
-                    __builder2.AddComponentParameter(96, "BulkMark", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<BulkMark>(x.BulkMark));
-                    __builder2.AddComponentParameter(97, "BulkMarkChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<BulkMark>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<BulkMark>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => x.BulkMark = __value, x.BulkMark))));
+                    __builder2.AddComponentParameter(91, "Comment", x.BulkMark.Comment);
+                    __builder2.AddComponentParameter(92, "Mark", x.BulkMark.Mark);
+                    __builder2.AddComponentParameter(93, "StudentId", x.Student.Id);
+                    __builder2.AddComponentParameter(94, "PossibleMark", currentWork.PossibleMark);
+                    __builder2.AddComponentParameter(95, "WorkId", currentWork.Id);
+                    __builder2.AddComponentParameter(96, "BulkMark", x.BulkMark);
+                    __builder2.AddComponentParameter(97, "BulkMarkChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<BulkMark>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => x.BulkMark = __value, x.BulkMark)));
                     __builder2.CloseComponent();
                     __builder2.CloseElement();
                 }
@@ -149,9 +149,9 @@ public partial class AddBulkMarks : ComponentBase
         }
         __builder.OpenComponent<MessageBox>(99);
         __builder.AddComponentParameter(100, "Title", "Add Marks");
-        __builder.AddComponentParameter(101, "Type", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MessageBox.MessageType>(type));
-        __builder.AddComponentParameter(102, "Visible", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(msgVisible));
-        __builder.AddComponentParameter(103, "VisibleChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<bool>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => msgVisible = __value, msgVisible))));
+        __builder.AddComponentParameter(101, "Type", type);
+        __builder.AddComponentParameter(102, "Visible", msgVisible);
+        __builder.AddComponentParameter(103, "VisibleChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => msgVisible = __value, msgVisible)));
         __builder.AddAttribute(104, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             __builder2.OpenElement(105, "p");
             __builder2.AddAttribute(106, "b-62lihhi6k0");
@@ -162,7 +162,7 @@ public partial class AddBulkMarks : ComponentBase
         __builder.CloseComponent();
         __builder.AddMarkupContent(108, "\r\n");
         __builder.OpenComponent<Busy>(109);
-        __builder.AddComponentParameter(110, "Visible", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(busy));
+        __builder.AddComponentParameter(110, "Visible", busy);
         __builder.CloseComponent();
     }
 }

@@ -26,8 +26,8 @@ public partial class AddBulkMarks : ComponentBase
     [Inject] private ClientMark mark { get; set; }
 
     private List<LocalBulkMark> marks = [];
-    private Work wek = new();
-    private WorkResult wekDto = new();
+    private Work currentWork = new();
+    private WorkResult workResult = new();
 
     private ClassResult klass = new()
     {
@@ -47,7 +47,7 @@ public partial class AddBulkMarks : ComponentBase
             if (res != null)
             {
                 klass = await subject.GetClassAsync(res.ClassId);
-                wek = res;
+                currentWork = res;
             }
 
             marks = [..marks.OrderBy(x => x.Student.FullName)];
@@ -70,7 +70,7 @@ public partial class AddBulkMarks : ComponentBase
         if (res != null)
         {
             klass = await subject.GetClassAsync(res.ClassId);
-            wek = res;
+            currentWork = res;
 
             var students = await student.GetStudentsByClassAsync(res.ClassId);
             var l = students
@@ -79,7 +79,7 @@ public partial class AddBulkMarks : ComponentBase
                 .DistinctBy(x => x.Id)
                 .ToList();
 
-            var m = await mark.GetMarksAsync(wek.Id);
+            var m = await mark.GetMarksAsync(currentWork.Id);
             if (l != null)
             {
                 foreach (var x in l)
@@ -99,7 +99,7 @@ public partial class AddBulkMarks : ComponentBase
                         {
                             Student = x,
                             BulkMark = mk,
-                            Work = wek
+                            Work = currentWork
                         };
                         marks.Add(bk);
                     }
@@ -162,7 +162,7 @@ public partial class AddBulkMarks : ComponentBase
             }
 
             if (type == MessageBox.MessageType.Success)
-                mgr.NavigateTo($"/marks/{wek.Id}");
+                mgr.NavigateTo($"/marks/{currentWork.Id}");
         }
         else
         {

@@ -14,7 +14,7 @@ public partial class AddMark
     [Parameter] public string? Id { get; set; }
     [Parameter] public string? StudentId { get; set; }
 
-    [Inject] private ClientWork worky { get; set; } = default!;
+    [Inject] private ClientWork work { get; set; } = default!;
     [Inject] private ClientStudent student { get; set; } = default!;
     [Inject] private ClientClass subject { get; set; } = default!;
     [Inject] private ClientMark mark { get; set; } = default!;
@@ -30,7 +30,7 @@ public partial class AddMark
         Subject = new Subject(){Name = ""}};
     protected override async Task OnInitializedAsync()
     {
-        Work = await worky.GetWorkAsync(Id!);
+        Work = await work.GetWorkAsync(Id!);
         if (Work is not null)
         {
             klass = await subject.GetClassAsync(Work.ClassId);

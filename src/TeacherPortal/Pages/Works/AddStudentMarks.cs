@@ -289,7 +289,7 @@ namespace TeacherPortal.Pages.Works
                     builder.OpenElement(71, "div");
                     builder.AddAttribute(72, "class", "report-entry");
                     builder.AddAttribute(73, CssScope);
-                    builder.AddContent(74, (object)item.Work?.PossibleMark);
+                    builder.AddContent(74, item.Work?.PossibleMark);
                     builder.CloseElement();
                     builder.CloseElement();
                     builder.AddMarkupContent(75, "\r\n                    ");

@@ -27,12 +27,12 @@ namespace TeacherPortal.Pages.Works
         [Parameter] public bool Visible { get; set; } = default!;
         [Parameter] public EventCallback<bool> VisibleChanged { get; set; }
 
-        private WorkPost wek = new()
+        private WorkPost newWork = new()
         {
             Date = DateTime.Today
         };
 
-        private WorkResult weki = new();
+        private WorkResult workResult = new();
         private string msg = string.Empty;
         private ClassResult? klass = new()
         {
@@ -85,7 +85,7 @@ namespace TeacherPortal.Pages.Works
             builder.AddComponentParameter(5, "FormName", "form");
             builder.AddComponentParameter(6, "Enhance", true);
             builder.AddComponentParameter(7, "class", "col-md-12");
-            builder.AddComponentParameter(8, "Model", wek);
+            builder.AddComponentParameter(8, "Model", newWork);
             builder.AddComponentParameter(9, "ChildContent", (RenderFragment<EditContext>)(context => RenderFields));
             builder.AddComponentParameter(10, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, Add));
             builder.CloseComponent();
@@ -119,9 +119,9 @@ namespace TeacherPortal.Pages.Works
                 builder.OpenComponent<InputSelect<string>>(11);
                 builder.AddComponentParameter(12, "class", "form-select");
                 builder.AddComponentParameter(89, "required", true);
-                builder.AddComponentParameter(13, "Value", wek.ClassId);
-                builder.AddComponentParameter(14, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => wek.ClassId = value));
-                builder.AddComponentParameter(15, "ValueExpression", (Expression<Func<string>>)(() => wek.ClassId));
+                builder.AddComponentParameter(13, "Value", newWork.ClassId);
+                builder.AddComponentParameter(14, "ValueChanged", EventCallback.Factory.Create<string>(this, (string value) => newWork.ClassId = value));
+                builder.AddComponentParameter(15, "ValueExpression", (Expression<Func<string>>)(() => newWork.ClassId));
                 builder.AddComponentParameter(16, "ChildContent", (RenderFragment)(options =>
                 {
                     options.AddMarkupContent(0, "<option value>Select a class</option>");
@@ -149,8 +149,8 @@ namespace TeacherPortal.Pages.Works
             builder.AddAttribute(23, "class", "form-control");
             builder.AddAttribute(24, "placeholder", "Date");
             builder.AddAttribute(25, "required");
-            builder.AddAttribute(26, "value", BindConverter.FormatValue(wek.Date, "yyyy-MM-dd", CultureInfo.InvariantCulture));
-            builder.AddAttribute(27, "onchange", EventCallback.Factory.CreateBinder(this, (DateTime value) => wek.Date = value, wek.Date, "yyyy-MM-dd", CultureInfo.InvariantCulture));
+            builder.AddAttribute(26, "value", BindConverter.FormatValue(newWork.Date, "yyyy-MM-dd", CultureInfo.InvariantCulture));
+            builder.AddAttribute(27, "onchange", EventCallback.Factory.CreateBinder(this, (DateTime value) => newWork.Date = value, newWork.Date, "yyyy-MM-dd", CultureInfo.InvariantCulture));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
             builder.AddMarkupContent(28, "<label for=\"date\">Date</label>");
@@ -165,8 +165,8 @@ namespace TeacherPortal.Pages.Works
             builder.AddAttribute(35, "placeholder", "Topic");
             builder.AddAttribute(36, "required");
             builder.AddAttribute(37, "maxlength", "25");
-            builder.AddAttribute(38, "value", BindConverter.FormatValue(wek.Description, (CultureInfo?)null));
-            builder.AddAttribute(39, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => wek.Description = value, wek.Description, (CultureInfo?)null));
+            builder.AddAttribute(38, "value", BindConverter.FormatValue(newWork.Description, (CultureInfo?)null));
+            builder.AddAttribute(39, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => newWork.Description = value, newWork.Description, (CultureInfo?)null));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
             builder.AddMarkupContent(40, "<label for=\"topic\">Topic</label>");
@@ -181,8 +181,8 @@ namespace TeacherPortal.Pages.Works
             builder.AddAttribute(47, "min", "1");
             builder.AddAttribute(48, "placeholder", "Date");
             builder.AddAttribute(49, "required");
-            builder.AddAttribute(50, "value", BindConverter.FormatValue(wek.PossibleMark, CultureInfo.InvariantCulture));
-            builder.AddAttribute(51, "onchange", EventCallback.Factory.CreateBinder(this, (int value) => wek.PossibleMark = value, wek.PossibleMark, CultureInfo.InvariantCulture));
+            builder.AddAttribute(50, "value", BindConverter.FormatValue(newWork.PossibleMark, CultureInfo.InvariantCulture));
+            builder.AddAttribute(51, "onchange", EventCallback.Factory.CreateBinder(this, (int value) => newWork.PossibleMark = value, newWork.PossibleMark, CultureInfo.InvariantCulture));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
             builder.AddMarkupContent(52, "<label for=\"possible\">Possible Mark</label>");
@@ -201,16 +201,16 @@ namespace TeacherPortal.Pages.Works
             builder.AddComponentParameter(59, "class", "form-select");
             builder.AddComponentParameter(60, "placeholder", "Type");
             builder.AddComponentParameter(61, "required", true);
-            builder.AddComponentParameter(62, "Value", wek.Type);
-            builder.AddComponentParameter(63, "ValueChanged", EventCallback.Factory.Create<WorkType>(this, (WorkType value) => wek.Type = value));
-            builder.AddComponentParameter(64, "ValueExpression", (Expression<Func<WorkType>>)(() => wek.Type));
+            builder.AddComponentParameter(62, "Value", newWork.Type);
+            builder.AddComponentParameter(63, "ValueChanged", EventCallback.Factory.Create<WorkType>(this, (WorkType value) => newWork.Type = value));
+            builder.AddComponentParameter(64, "ValueExpression", (Expression<Func<WorkType>>)(() => newWork.Type));
             builder.AddComponentParameter(65, "ChildContent", (RenderFragment)(options =>
             {
                 options.AddMarkupContent(0, "<option value>Select type</option>");
                 foreach (var y in Enum.GetValues<WorkType>())
                 {
                     options.OpenElement(1, "option");
-                    options.AddAttribute(2, "value", (object)y);
+                    options.AddAttribute(2, "value", y);
                     options.AddContent(3, y.ToString());
                     options.CloseElement();
                 }
@@ -226,16 +226,16 @@ namespace TeacherPortal.Pages.Works
             builder.AddComponentParameter(71, "class", "form-select");
             builder.AddComponentParameter(72, "placeholder", "Board");
             builder.AddComponentParameter(73, "required", true);
-            builder.AddComponentParameter(74, "Value", wek.Board);
-            builder.AddComponentParameter(75, "ValueChanged", EventCallback.Factory.Create<ExamBoard>(this, (ExamBoard value) => wek.Board = value));
-            builder.AddComponentParameter(76, "ValueExpression", (Expression<Func<ExamBoard>>)(() => wek.Board));
+            builder.AddComponentParameter(74, "Value", newWork.Board);
+            builder.AddComponentParameter(75, "ValueChanged", EventCallback.Factory.Create<ExamBoard>(this, (ExamBoard value) => newWork.Board = value));
+            builder.AddComponentParameter(76, "ValueExpression", (Expression<Func<ExamBoard>>)(() => newWork.Board));
             builder.AddComponentParameter(77, "ChildContent", (RenderFragment)(options =>
             {
                 options.AddMarkupContent(0, "<option value>Select board</option>");
                 foreach (var y in Enum.GetValues<ExamBoard>())
                 {
                     options.OpenElement(1, "option");
-                    options.AddAttribute(2, "value", (object)y);
+                    options.AddAttribute(2, "value", y);
                     options.AddContent(3, y.ToString());
                     options.CloseElement();
                 }
@@ -269,7 +269,7 @@ namespace TeacherPortal.Pages.Works
                 klass = await subject.GetClassAsync(ClassId);
                 if (klass != null)
                 {
-                    wek.ClassId = klass.Id;
+                    newWork.ClassId = klass.Id;
                 }
                 disabled = true;
             }
@@ -282,20 +282,20 @@ namespace TeacherPortal.Pages.Works
 
         private async void Add()
         {
-            wek.Id = Work.GenerateWorkId(wek);
-            var response = await work.AddAsync(wek);
+            newWork.Id = Work.GenerateWorkId(newWork);
+            var response = await work.AddAsync(newWork);
             if (response.IsSuccess)
             {
                 visible = true;
                 msg = string.Empty;
-                wek = new WorkPost()
+                newWork = new WorkPost()
                 {
-                    Board = wek.Board,
-                    ClassId = wek.ClassId,
-                    Date = wek.Date,
-                    Description = wek.Description,
-                    PossibleMark = wek.PossibleMark,
-                    Type = wek.Type
+                    Board = newWork.Board,
+                    ClassId = newWork.ClassId,
+                    Date = newWork.Date,
+                    Description = newWork.Description,
+                    PossibleMark = newWork.PossibleMark,
+                    Type = newWork.Type
                 };
             }
             else

@@ -32,35 +32,35 @@ public partial class EditMark : ComponentBase
     public bool Visible { get; set; }
 
     private MarkPost mk = new();
-    private MarkResult maki = default!;
-    private WorkResult wek = new();
+    private MarkResult markResult = default!;
+    private WorkResult currentWork = new();
     private ClassResult klass = new() { Form = new Form { Description = "" }, Subject = new Subject { Name = "" } };
     private string msg = string.Empty;
     private bool msgVisible = false;
 
     protected override async Task OnParametersSetAsync()
     {
-        maki = await mark.GetMarkAsync(ID);
-        if (maki != null && maki.Student != null)
+        markResult = await mark.GetMarkAsync(ID);
+        if (markResult != null && markResult.Student != null)
         {
-            wek = await work.GetWorkAsync(maki.WorkId);
-            if (wek != null )
+            currentWork = await work.GetWorkAsync(markResult.WorkId);
+            if (currentWork != null )
             {
-                klass = await subject.GetClassAsync(wek.ClassId);
+                klass = await subject.GetClassAsync(currentWork.ClassId);
             }
             mk = new MarkPost
             {
-                Comment = maki.Comment,
-                Score = maki.Score,
-                Id = maki.Id,
-                StudentId = maki.Student.Id,
-                WorkId = maki.Work.Id
+                Comment = markResult.Comment,
+                Score = markResult.Score,
+                Id = markResult.Id,
+                StudentId = markResult.Student.Id,
+                WorkId = markResult.Work.Id
             };
         }
         
     }
 
-    private async void Add()
+    private async void Save()
     {
         var result = await mark.EditAsync(mk);
         if (result.IsSuccess)

@@ -27,7 +27,7 @@ namespace TeacherPortal.Pages.Works
         [Inject]
         private ClientWork work { get; set; }
 
-        private async void Add()
+        private async void Save()
         {
             var result = await work.EditAsync(Work);
             if (result.IsSuccess)

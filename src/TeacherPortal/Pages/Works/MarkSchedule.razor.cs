@@ -29,7 +29,7 @@ namespace TeacherPortal.Pages.Works
         [Inject] private ClientForm fm { get; set; }
         [Inject] private ClientClass subj { get; set; }
         [Inject] private ClientMark mark { get; set; }
-        [Inject] private ClientWork wek { get; set; }
+        [Inject] private ClientWork work { get; set; }
         [Inject] private ClientStudent student { get; set; }
 
         private IEnumerable<ScheduleWork> entries;
@@ -73,7 +73,7 @@ namespace TeacherPortal.Pages.Works
             builder.AddComponentParameter(5, "Enhance", true);
             builder.AddComponentParameter(6, "Model", filter);
             builder.AddComponentParameter(7, "class", "row");
-            builder.AddComponentParameter(8, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(GetEntries)));
+            builder.AddComponentParameter(8, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, GetEntries));
             builder.AddComponentParameter(9, "ChildContent", (RenderFragment<EditContext>)(context => RenderFilterFields));
             builder.CloseComponent();
             builder.CloseElement();
@@ -236,7 +236,7 @@ namespace TeacherPortal.Pages.Works
                             var studentMark = GetMark(pupil.Id, work.Id);
                             if (studentMark != null)
                             {
-                                var passed = Mark.IsPass((int)((float)studentMark.Score / (float)work.PossibleMark * 100f), level);
+                                var passed = Mark.IsPass((int)((float)studentMark.Score / work.PossibleMark * 100f), level);
                                 builder.OpenElement(19, "td");
                                 builder.AddAttribute(20, "class", passed ? "text-center text-success" : "text-center text-danger");
                                 builder.AddContent(21, studentMark.Score);
@@ -297,7 +297,7 @@ namespace TeacherPortal.Pages.Works
 
             try
             {
-                entries = await wek.GetWorkByClassAsync(filter.Subject, filter.From, filter.To);
+                entries = await work.GetWorkByClassAsync(filter.Subject, filter.From, filter.To);
                 progress = 50;
                 label = "Preparing";
                 StateHasChanged();
@@ -321,11 +321,11 @@ namespace TeacherPortal.Pages.Works
 
         private Mark GetMark(string studentId, string testId)
         {
-            var mrk = entries?.FirstOrDefault(x => x.Id == testId);
-            if (mrk == null)
+            var entry = entries?.FirstOrDefault(x => x.Id == testId);
+            if (entry == null)
                 return null;
 
-            return mrk.Marks?.FirstOrDefault(x => x.StudentId == studentId);
+            return entry.Marks?.FirstOrDefault(x => x.StudentId == studentId);
         }
         #endregion
     }

@@ -27,7 +27,7 @@ namespace TeacherPortal.Pages.Works
         public string ID { get; set; }
 
        private Mark mk = new Mark();
-       private WorkResult wek;
+       private WorkResult currentWork;
        private bool busy = true;
        private ClassResult klass = new ClassResult()
        {
@@ -42,9 +42,9 @@ namespace TeacherPortal.Pages.Works
        };
         protected override async Task OnParametersSetAsync()
         {
-             wek = await work.GetWorkAsync(ID);
-            if(wek!=null)
-                klass = await subject.GetClassAsync(wek.ClassId);
+             currentWork = await work.GetWorkAsync(ID);
+            if(currentWork!=null)
+                klass = await subject.GetClassAsync(currentWork.ClassId);
             await GetEntries();
             busy = false;
         }
@@ -155,15 +155,15 @@ namespace TeacherPortal.Pages.Works
             builder.AddMarkupContent(7, "<h4>Work</h4>\r\n            ");
             AddReadOnlyField(builder, 8, "class", "Class", klass?.Name);
             builder.AddMarkupContent(9, "\r\n            ");
-            AddReadOnlyField(builder, 10, "date", "Date", wek?.Date.ToString("dd/MM/yyyy"));
+            AddReadOnlyField(builder, 10, "date", "Date", currentWork?.Date.ToString("dd/MM/yyyy"));
             builder.AddMarkupContent(11, "\r\n            ");
-            AddReadOnlyField(builder, 12, "desc", "Description", wek?.Description);
+            AddReadOnlyField(builder, 12, "desc", "Description", currentWork?.Description);
             builder.AddMarkupContent(13, "\r\n            ");
-            AddReadOnlyField(builder, 14, "posb", "Possible Mark", wek?.PossibleMark);
+            AddReadOnlyField(builder, 14, "posb", "Possible Mark", currentWork?.PossibleMark);
             builder.AddMarkupContent(15, "\r\n            ");
-            AddReadOnlyField(builder, 16, "type", "Type", wek?.Type);
+            AddReadOnlyField(builder, 16, "type", "Type", currentWork?.Type);
             builder.AddMarkupContent(17, "\r\n            ");
-            AddReadOnlyField(builder, 18, "board", "Board", wek?.Board);
+            AddReadOnlyField(builder, 18, "board", "Board", currentWork?.Board);
             builder.AddMarkupContent(19, "\r\n            ");
             builder.OpenElement(20, "button");
             builder.AddAttribute(21, "type", "button");

@@ -32,7 +32,7 @@ public partial class Works : ComponentBase
         Subject = new Subject { Name = "" },
     };
 
-    private string workId = string.Empty;
+    private string classId = string.Empty;
 
     private List<Entry> entries = new List<Entry>();
 
@@ -58,20 +58,20 @@ public partial class Works : ComponentBase
     private async Task GetEntries()
     {
         entries = new List<Entry>();
-        IEnumerable<Work>? tmp = await work.GetWorkByClassAsync(Class);
+        IEnumerable<Work>? works = await work.GetWorkByClassAsync(Class);
         List<int> years = new List<int>();
         int count = 0;
-        if (tmp != null && tmp.Any())
+        if (works != null && works.Any())
         {
-            foreach (Work wek in tmp)
+            foreach (Work item in works)
             {
                 if (count == 0)
                 {
-                    years.Add(wek.Date.Year);                    
+                    years.Add(item.Date.Year);                    
                 }
                 else
                 {
-                    int toAdd = wek.Date.Year;
+                    int toAdd = item.Date.Year;
                     if (!years.Contains(toAdd)) { years.Add(toAdd); }
                 }
                 count += 1;
@@ -79,8 +79,7 @@ public partial class Works : ComponentBase
         }
         foreach (int itm in years)
         {
-            List<Work> work = tmp.Where(test => test.Date.Year == itm).OrderByDescending(x => x.Date).ToList();
-            entries.Add(new Entry { Works = work, Year = itm });
+            entries.Add(new Entry { Works = works.Where(test => test.Date.Year == itm).OrderByDescending(x => x.Date).ToList(), Year = itm });
         }
         entries.Sort((x, y) => x.Year.CompareTo(y.Year) * -1);
     }
@@ -135,9 +134,9 @@ public partial class Works : ComponentBase
 
     #region Add
     private bool addVisible = false;
-    private async void OpenAdd(string testId)
+    private async void OpenAdd(string id)
     {
-        workId = testId;
+        classId = id;
         addVisible = true;
         StateHasChanged();
         State.VisiblePops.Add("Add Work");
