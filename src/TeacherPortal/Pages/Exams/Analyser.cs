@@ -112,9 +112,9 @@ public class Analyser
                                             <th rowspan=""2"" class=""text-center"">Student</th>");
         if (examTests is not null && examTests.Any())
         {
-            foreach (var ans in examTests)
+            foreach (var examTest in examTests)
             {
-                sb.AppendLine($@"<th colspan=""2"" class=""text-center"">{Encode(ans.Test.Description)}</th>");
+                sb.AppendLine($@"<th colspan=""2"" class=""text-center"">{Encode(examTest.Test.Description)}</th>");
             }
         }
         sb.AppendLine($@"<th colspan=""3"" class=""text-center"">Final</th>
@@ -122,7 +122,7 @@ public class Analyser
                 <tr>");
         if (examTests is not null && examTests.Any())
         {
-            foreach (var ans in examTests)
+            foreach (var examTest in examTests)
             {
                 sb.AppendLine($@"<th class=""text-center"">Mark</th>
                             <th class=""text-center"">Weighted Mark</th>");

@@ -368,22 +368,18 @@ namespace TeacherPortal.Pages.Exams
                     var passed = entries?.Where(x => x.Entry.Entry.IsPass).Count();
                     double pass = (double)passed;
                     double count = entries?.Count() ?? 0;
-                    var ttt = pass / count;
-                    var fff = 100;
-                    var tttt = ttt * fff;
-                    passRate = (int)(tttt);
+                    passRate = (int)(pass / count * 100);
                     var symbols = entries?.Select(y => y.Entry.Entry.Symbol).Distinct();
                     if (symbols != null)
                     {
                         foreach (var symbol in symbols)
                         {
 
-                            var g = new Grade()
+                            grades.Add(new Grade()
                             {
                                 Count = entries?.Count(x => x.Entry.Entry.Symbol == symbol) ?? 0,
                                 Symbol = symbol
-                            };
-                            grades.Add(g);
+                            });
                         }
                     }
                     grades.Sort((x, y) => x.Symbol.CompareTo(y.Symbol));

@@ -20,7 +20,7 @@ namespace TeacherPortal.Pages.Exams
         [Inject]
         private State State { get; set; } = null!;
         [Inject]
-        private ClientWork wek { get; set; } = null!;
+        private ClientWork work { get; set; } = null!;
         [Inject]
         private ClientClass subj { get; set; } = null!;
         [Inject]
@@ -37,7 +37,7 @@ namespace TeacherPortal.Pages.Exams
         private string msg = string.Empty;
         private bool visible;
         private IEnumerable<Entry> entries = new List<Entry>();
-        private string msgMsg = string.Empty;
+        private string boxMessage = string.Empty;
         private int percent;
 
         //Getters for subjects and classes inside subjects
@@ -278,7 +278,7 @@ namespace TeacherPortal.Pages.Exams
             builder.AddAttribute(137, "ChildContent", (RenderFragment)(box =>
             {
                 box.OpenElement(138, "p");
-                box.AddContent(139, msgMsg);
+                box.AddContent(139, boxMessage);
                 box.CloseElement();
             }));
             builder.CloseComponent();
@@ -291,10 +291,10 @@ namespace TeacherPortal.Pages.Exams
 
         private void GetEntry(ChangeEventArgs e)
         {
-            var json = e?.Value?.ToString();
-            if (json is not null)
+            var workId = e?.Value?.ToString();
+            if (workId is not null)
             {
-                currentEntry.Work = classWork?.Where(x => x.Id == json).FirstOrDefault()!;
+                currentEntry.Work = classWork?.Where(x => x.Id == workId).FirstOrDefault()!;
             }
         }
 
@@ -352,26 +352,25 @@ namespace TeacherPortal.Pages.Exams
                 List<ExamTestPost> posts = new List<ExamTestPost>();
                 foreach (var itm in entries)
                 {
-                    var x = new ExamTestPost { ExamId = examId, WorkId = itm.Work.Id, Weight = itm.Weight };
-                    posts.Add(x);
+                    posts.Add(new ExamTestPost { ExamId = examId, WorkId = itm.Work.Id, Weight = itm.Weight });
                 }
                 var result = await tst.AddAsync(posts);
                 if (result.IsSuccess)
                 {
                     type = MessageBox.MessageType.Success;
-                    msgMsg = "All papers have been saved successfully.";
+                    boxMessage = "All papers have been saved successfully.";
                     title = "Success";
                 }
                 else
                 {
                     type = MessageBox.MessageType.Failure;
-                    msgMsg = "Papers failed to get saved.";
+                    boxMessage = "Papers failed to get saved.";
                     title = "Failure";
                 }
             }
             else
             {
-                msgMsg = "The weights should add up to 100%, or they should be zero.";
+                boxMessage = "The weights should add up to 100%, or they should be zero.";
                 type = MessageBox.MessageType.Failure;
                 title = "Failure";
             }
@@ -407,7 +406,7 @@ namespace TeacherPortal.Pages.Exams
                     {
                         busy = true;
                         StateHasChanged();
-                        classWork = await wek.GetWorkByClassAsync(subjectId);
+                        classWork = await work.GetWorkByClassAsync(subjectId);
                         classWork = classWork?.Where(x => x.Type == AlrivelSchooling.Models.Enums.WorkType.Exam).OrderByDescending(x => x.Date).Take(10);
                         busy = false;
                         StateHasChanged();

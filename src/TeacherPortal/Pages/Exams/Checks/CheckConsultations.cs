@@ -19,9 +19,9 @@ public class CheckConsultations : ComponentBase
     [Inject]
     private ClientExam xam { get; set; } = default!;
     [Inject]
-    private ClientTeacher form { get; set; } = default!;
+    private ClientTeacher teacher { get; set; } = default!;
     [Inject]
-    private ClientConsultation note { get; set; } = default!;
+    private ClientConsultation conso { get; set; } = default!;
 
     private IEnumerable<TeacherConsultationCheck>? notes;
     private IEnumerable<Exam>? exams;
@@ -141,7 +141,7 @@ public class CheckConsultations : ComponentBase
         {
             loading = true;
             StateHasChanged();
-            notes = await note.GetAdminConsultations(examId, State.Id);
+            notes = await conso.GetAdminConsultations(examId, State.Id);
             if (notes != null)
             {
                 notes = notes.OrderBy(x => x.ClassName);

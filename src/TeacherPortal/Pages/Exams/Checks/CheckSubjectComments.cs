@@ -19,7 +19,7 @@ public class CheckSubjectComments : ComponentBase
     [Inject]
     private ClientExam xam { get; set; } = default!;
     [Inject]
-    private ClientTeacher form { get; set; } = default!;
+    private ClientTeacher teacher { get; set; } = default!;
     [Inject]
     private ClientAdminComment note { get; set; } = default!;
 

@@ -32,7 +32,7 @@ namespace TeacherPortal.Pages.Exams.Comments
         private MercuryClient.Repos.ClientNote? behaviour { get; set; }
         
         [Inject]
-        private MercuryClient.Repos.ClientExamComment? bNote { get; set; }
+        private MercuryClient.Repos.ClientExamComment? com { get; set; }
         
         [Inject]
         private MercuryClient.Repos.ClientExam? xam { get; set; }
@@ -299,7 +299,7 @@ namespace TeacherPortal.Pages.Exams.Comments
             {
                 note.StudentId = studentId;
                 note.ExamId = examId;
-                var x = await bNote.AddAsync(this.note);
+                var x = await com.AddAsync(this.note);
 
                 if (x.IsSuccess)
                 {

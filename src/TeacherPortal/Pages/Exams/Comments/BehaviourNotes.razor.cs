@@ -1,5 +1,6 @@
 using AlrivelComponents.Components;
 using AlrivelSchooling.Models;
+using AlrivelSchooling.Models.Enums;
 using AlrivelSchooling.ResultDtos;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
@@ -137,7 +138,7 @@ public class BehaviourNotes : ComponentBase
                     content.AddMarkupContent(63, "\r\n                                        ");
 
                     content.OpenElement(64, "td");
-                    if (x.Type == default)
+                    if (x.Type == TypeOfNote.Bad)
                     {
                         content.OpenElement(65, "span");
                         content.AddAttribute(66, "class", "text-danger");

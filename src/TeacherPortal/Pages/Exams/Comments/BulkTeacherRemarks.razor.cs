@@ -1,6 +1,7 @@
 using AlrivelComponents.Components;
 using AlrivelComponents.Scaffolding;
 using AlrivelSchooling.Models;
+using AlrivelSchooling.Models.Enums;
 using AlrivelSchooling.PostDtos;
 using MercuryClient.Repos;
 using Microsoft.AspNetCore.Components;
@@ -21,7 +22,7 @@ namespace TeacherPortal.Pages.Exams.Comments
         private NavigationManager mgr { get; set; }
 
         [Inject]
-        private ClientNote not { get; set; }
+        private ClientNote behaviour { get; set; }
 
         [Inject]
         private ClientStudent std { get; set; }
@@ -106,7 +107,7 @@ namespace TeacherPortal.Pages.Exams.Comments
                 builder.OpenComponent<EditForm>(32);
                 builder.AddComponentParameter(33, "FormName", "form");
                 builder.AddComponentParameter(34, "Enhance", true);
-                builder.AddComponentParameter(35, "Model", (object)exam);
+                builder.AddComponentParameter(35, "Model", exam);
                 builder.AddComponentParameter(36, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, AddAll));
                 builder.AddAttribute(37, "ChildContent", (RenderFragment<EditContext>)(context => content =>
                 {
@@ -138,7 +139,7 @@ namespace TeacherPortal.Pages.Exams.Comments
                             content.OpenElement(54, "ul");
                             foreach (var note in x.BehaviourNotes)
                             {
-                                if (note.Type == default)
+                                if (note.Type == TypeOfNote.Bad)
                                 {
                                     content.OpenElement(55, "li");
                                     content.OpenElement(56, "span");
@@ -166,7 +167,7 @@ namespace TeacherPortal.Pages.Exams.Comments
                         content.OpenElement(64, "div");
                         content.AddAttribute(65, "class", "col-md-6 p-2");
                         content.OpenComponent<Scaffolder<ExamCommentPost>>(66);
-                        content.AddComponentParameter(67, "IgnoredProperties", (IEnumerable<string>)ignored);
+                        content.AddComponentParameter(67, "IgnoredProperties", ignored);
                         content.AddComponentParameter(68, "CssClass", "col-md-12");
                         content.AddComponentParameter(69, "InputValue", x.Comment);
                         content.AddComponentParameter(70, "InputValueChanged", EventCallback.Factory.Create<ExamCommentPost>(this, (ExamCommentPost value) => { x.Comment = value; }));
@@ -235,7 +236,7 @@ namespace TeacherPortal.Pages.Exams.Comments
                         {
                             Student = (Student)x,
                             Comment = (ExamCommentPost)add,
-                            BehaviourNotes = await not.GetStudentNotesAsync(x.Id, ExamId)
+                            BehaviourNotes = await behaviour.GetStudentNotesAsync(x.Id, ExamId)
                         });
                     }
                 }

@@ -105,7 +105,7 @@ namespace TeacherPortal.Pages.Exams.Comments
             builder.OpenElement(38, "input");
             builder.AddAttribute(39, "type", "submit");
             builder.AddAttribute(40, "value", "Submit");
-            builder.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Add));
+            builder.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Save));
             builder.AddAttribute(42, "class", "btn btn-primary");
             builder.CloseElement();
             builder.OpenElement(43, "p");
@@ -161,7 +161,7 @@ namespace TeacherPortal.Pages.Exams.Comments
                 learner = result.Student;
             }
         }
-        async void Add()
+        async void Save()
         {
             try
             {

@@ -21,7 +21,7 @@ namespace TeacherPortal.Pages.Exams.Comments
         [Inject]
         ClientNote behaviour { get; set; } = default!;
         [Inject]
-        ClientExamComment bNote { get; set; } = default!;
+        ClientExamComment com { get; set; } = default!;
         [Inject]
         ClientExam xam { get; set; } = default!;
         [Inject]
@@ -30,7 +30,7 @@ namespace TeacherPortal.Pages.Exams.Comments
         protected override async Task OnParametersSetAsync()
         {
             exams = await xam.GetWipExamsAsync();
-            var exr = await bNote.GetExamCommentAsync(Id);
+            var exr = await com.GetExamCommentAsync(Id);
             if (exr is not null)
             {
                 note = new()
@@ -45,11 +45,11 @@ namespace TeacherPortal.Pages.Exams.Comments
             }
         }
 
-        async void Add()
+        async void Save()
         {
             try
             {
-                var res = await bNote.EditAsync(note);
+                var res = await com.EditAsync(note);
                 if (res.IsSuccess)
                 {
                     note = new ExamCommentPost()

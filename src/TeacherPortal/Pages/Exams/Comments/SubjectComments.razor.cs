@@ -29,7 +29,7 @@ public partial class SubjectComments
 
     private IEnumerable<Exam> exams;
 
-    private long xam;
+    private long examId;
 
     private string classId;
 
@@ -51,13 +51,13 @@ public partial class SubjectComments
 
     private async Task GetEntries()
     {
-        if (xam > 0 && !string.IsNullOrEmpty(classId))
+        if (examId > 0 && !string.IsNullOrEmpty(classId))
         {
             busy = true;
 
             StateHasChanged();
 
-            entries = await com.GetEntriesAsync(classId, xam);
+            entries = await com.GetEntriesAsync(classId, examId);
 
             if (entries != null)
             {
@@ -80,7 +80,7 @@ public partial class SubjectComments
     {
         if (e.Value != null && !string.IsNullOrEmpty(e.Value.ToString()))
         {
-            xam = Convert.ToInt64(e.Value);
+            examId = Convert.ToInt64(e.Value);
 
             await GetEntries();
         }
@@ -152,16 +152,14 @@ public partial class SubjectComments
 
             foreach (var e in entries)
             {
-                var com = new SubjectExamCommentPost
+                comments.Add(new SubjectExamCommentPost
                 {
                     Comment = e.Entry.Comment,
-                    ExamId = xam,
+                    ExamId = examId,
                     Id = e.Id,
                     StudentId = e.Student.Id,
                     ClassId = classId
-                };
-
-                comments.Add(com);
+                });
             }
         }
 

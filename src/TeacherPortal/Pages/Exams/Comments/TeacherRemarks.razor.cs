@@ -24,7 +24,7 @@ namespace TeacherPortal.Pages.Exams.Comments
         [Inject]
         ClientExam xam { get; set; } = default!;
         [Inject]
-        ClientExamComment bNote { get; set; } = default!;
+        ClientExamComment com { get; set; } = default!;
         [Inject]
         ClientForm form { get; set; } = default!;
 
@@ -32,7 +32,7 @@ namespace TeacherPortal.Pages.Exams.Comments
         {
             if (examId > 0 && !string.IsNullOrEmpty(formId))
             {
-                notes = await bNote.GetExamCommentsAsync(formId, examId);
+                notes = await com.GetExamCommentsAsync(formId, examId);
                 notes = notes?.OrderBy(x => x.Student.FullName);
                 StateHasChanged();
             }
@@ -64,7 +64,7 @@ namespace TeacherPortal.Pages.Exams.Comments
 
         async void Delete(long id)
         {
-            var res = await bNote.DeleteAsync(id);
+            var res = await com.DeleteAsync(id);
             if (res.IsSuccess)
             {
                 await GetNotes();
