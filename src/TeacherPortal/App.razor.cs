@@ -65,8 +65,7 @@ namespace TeacherPortal
         }
         protected override async Task OnInitializedAsync()
         {
-            var isDev = await IsDev();
-            State.IsDev = isDev;
+            State.IsDev = await IsDev();
             State.BaseUrl = State.IsDev
                 ? "https://localhost:7280"
                 : "https://schoolapi.example";

@@ -25,7 +25,7 @@ public partial class Index : ComponentBase
     [Inject] private AlrivelSchooling.Dtos.State State { get; set; }
     [Inject] private ClientAssessment assessment { get; set; }
     [Inject] private ClientTeacher tr { get; set; }
-    [Inject] private ClientWork wek { get; set; }
+    [Inject] private ClientWork work { get; set; }
     [Inject] private ClientForm form { get; set; }
     [Inject] private ClientRegister reg { get; set; }
     [Inject] private ClientDay day { get; set; }
@@ -55,9 +55,7 @@ public partial class Index : ComponentBase
         if (State.IsUserLoggedIn)
         {
             // Check if teacher id is the same as password.
-            var temp1 = State.Id.ToUpper();
-            var temp2 = State.Teacher.Password?.ToUpper();
-            if (temp1 == temp2)
+            if (State.Id.ToUpper() == State.Teacher.Password?.ToUpper())
             {
                 msgs.Add("You need to change your password so that it is different from your teacher ID. Imagine knowing your teacher ID and then correctly guessing your password, and hence gain access to your account. Change your password in your profile page.");
             }
@@ -85,8 +83,7 @@ public partial class Index : ComponentBase
         dashBusy = true;
         StateHasChanged();
         news = await newz.GetTopFourAsync();
-        var temp = await assessment.GetScoreAsync(State.Id);
-        score = temp;
+        score = await assessment.GetScoreAsync(State.Id);
         State.TableEntries = await table.GetEntriesAsync(State.Id, TypeOfTable.Teacher);
         
         // Check for active consultation.

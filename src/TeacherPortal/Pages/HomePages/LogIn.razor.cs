@@ -17,7 +17,7 @@ public class LogIn : ComponentBase
     [Inject] ClientTeacher repo { get; set; } = default!;
     [Inject] NavigationManager mgr { get; set; } = default!;
 
-    private Teacher student = new();
+    private Teacher credentials = new();
     private bool remember = false;
     private bool busy = false;
     private string msg = string.Empty;
@@ -42,7 +42,7 @@ public class LogIn : ComponentBase
         __builder.OpenComponent<EditForm>(12);
         __builder.AddComponentParameter(13, "FormName", "form");
         __builder.AddComponentParameter(14, "Enhance", true);
-        __builder.AddComponentParameter(15, "Model", (object)student);
+        __builder.AddComponentParameter(15, "Model", credentials);
         __builder.AddAttribute(16, "ChildContent", (RenderFragment<EditContext>)(context => form =>
         {
             // teacher id
@@ -54,8 +54,8 @@ public class LogIn : ComponentBase
             form.AddAttribute(22, "class", "form-control");
             form.AddAttribute(23, "id", "id");
             form.AddAttribute(24, "required");
-            form.AddAttribute(25, "value", BindConverter.FormatValue(student.Id));
-            form.AddAttribute(26, "onchange", EventCallback.Factory.CreateBinder(this, value => student.Id = value, student.Id));
+            form.AddAttribute(25, "value", BindConverter.FormatValue(credentials.Id));
+            form.AddAttribute(26, "onchange", EventCallback.Factory.CreateBinder(this, value => credentials.Id = value, credentials.Id));
             form.SetUpdatesAttributeName("value");
             form.AddAttribute(27, "b-lci7dsd2wu");
             form.CloseElement();
@@ -73,8 +73,8 @@ public class LogIn : ComponentBase
             form.AddAttribute(36, "class", "form-control");
             form.AddAttribute(37, "id", "pwd");
             form.AddAttribute(38, "required");
-            form.AddAttribute(39, "value", BindConverter.FormatValue(student.Password));
-            form.AddAttribute(40, "onchange", EventCallback.Factory.CreateBinder(this, value => student.Password = value, student.Password));
+            form.AddAttribute(39, "value", BindConverter.FormatValue(credentials.Password));
+            form.AddAttribute(40, "onchange", EventCallback.Factory.CreateBinder(this, value => credentials.Password = value, credentials.Password));
             form.SetUpdatesAttributeName("value");
             form.AddAttribute(41, "b-lci7dsd2wu");
             form.CloseElement();
@@ -136,13 +136,13 @@ public class LogIn : ComponentBase
 
         try
         {
-            if (await repo.AuthenticateAsync(student.Id, student.Password))
+            if (await repo.AuthenticateAsync(credentials.Id, credentials.Password))
             {
-                var kid = await repo.GetTeacherAsync(student.Id);
+                var teacher = await repo.GetTeacherAsync(credentials.Id);
                
-                if (kid is not null)
+                if (teacher is not null)
                 {
-                    State.Teacher = kid;
+                    State.Teacher = teacher;
 
                     if (remember)
                     {

@@ -14,11 +14,11 @@ namespace TeacherPortal.Pages.HomePages
         public long ID { get; set; }
         bool loading = true;
         Newsletter item = new Newsletter();
-        int div = 0;
+        int imageColumnWidth = 0;
         NewsDto? dto = null;
 
         [Inject]
-        ClientNews? letter { get; set; }
+        ClientNews? news { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -108,7 +108,7 @@ namespace TeacherPortal.Pages.HomePages
                 foreach (var x in item.Images)
                 {
                     builder.OpenElement(52, "div");
-                    builder.AddAttribute(53, "class", "col-md-" + div);
+                    builder.AddAttribute(53, "class", "col-md-" + imageColumnWidth);
                     builder.OpenElement(54, "div");
                     builder.AddAttribute(55, "class", "card");
                     builder.OpenElement(56, "div");
@@ -134,18 +134,18 @@ namespace TeacherPortal.Pages.HomePages
         {
             try
             {
-                item = await letter!.GetNewsAsync(ID);
-                dto = await letter!.GetNewsDtoAsync(ID);
+                item = await news!.GetNewsAsync(ID);
+                dto = await news!.GetNewsDtoAsync(ID);
                 if (item?.Images != null && (item?.Images.Count() ?? 0) > 0)
                 {
-                    var q = item?.Images.Count();
-                    if (q < 3)
+                    var imageCount = item?.Images.Count();
+                    if (imageCount < 3)
                     {
-                        div = 12 / q ?? 0;
+                        imageColumnWidth = 12 / imageCount ?? 0;
                     }
                     else
                     {
-                        div = 6;
+                        imageColumnWidth = 6;
                     }
                 }
             }

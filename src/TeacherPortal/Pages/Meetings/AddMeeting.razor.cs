@@ -19,7 +19,7 @@ public class AddMeeting : ComponentBase
     [Inject] private ClientClass klass { get; set; } = null!;
     [Parameter] public bool Visible { get; set; }
 
-    private MeetingPost wek = new();
+    private MeetingPost newMeeting = new();
     private bool visible;
     private IEnumerable<ClassResult>? classes;
     private DateTime date = DateTime.Today;
@@ -38,7 +38,7 @@ public class AddMeeting : ComponentBase
             popup.AddComponentParameter(6, "FormName", "form");
             popup.AddComponentParameter(7, "Enhance", true);
             popup.AddComponentParameter(8, "class", "row");
-            popup.AddComponentParameter(9, "Model", wek);
+            popup.AddComponentParameter(9, "Model", newMeeting);
             popup.AddComponentParameter(10, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, Add));
             popup.AddAttribute(11, "ChildContent", (RenderFragment<EditContext>)(context => form => BuildForm(form)));
             popup.CloseComponent();
@@ -68,9 +68,9 @@ public class AddMeeting : ComponentBase
         form.AddAttribute(18, "id", "class");
         form.AddAttribute(19, "class", "form-select");
         form.AddAttribute(20, "placeholder", "Class");
-        form.AddComponentParameter(21, "Value", wek.ClassId);
-        form.AddComponentParameter(22, "ValueChanged", EventCallback.Factory.Create<string>(this, value => wek.ClassId = value));
-        form.AddComponentParameter(23, "ValueExpression", (Expression<Func<string>>)(() => wek.ClassId));
+        form.AddComponentParameter(21, "Value", newMeeting.ClassId);
+        form.AddComponentParameter(22, "ValueChanged", EventCallback.Factory.Create<string>(this, value => newMeeting.ClassId = value));
+        form.AddComponentParameter(23, "ValueExpression", (Expression<Func<string>>)(() => newMeeting.ClassId));
         form.AddAttribute(24, "ChildContent", (RenderFragment)(options =>
         {
             options.AddMarkupContent(25, "<option value>Select class</option>");
@@ -100,8 +100,8 @@ public class AddMeeting : ComponentBase
         form.AddAttribute(38, "placeholder", "Topic");
         form.AddAttribute(39, "required");
         form.AddAttribute(40, "maxlength", "25");
-        form.AddAttribute(41, "value", BindConverter.FormatValue(wek.Topic, culture: null));
-        form.AddAttribute(42, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => wek.Topic = value, wek.Topic, culture: null));
+        form.AddAttribute(41, "value", BindConverter.FormatValue(newMeeting.Topic, culture: null));
+        form.AddAttribute(42, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => newMeeting.Topic = value, newMeeting.Topic, culture: null));
         form.SetUpdatesAttributeName("value");
         form.CloseElement();
         form.AddMarkupContent(43, "\r\n                ");
@@ -116,16 +116,16 @@ public class AddMeeting : ComponentBase
         form.AddAttribute(50, "class", "form-control");
         form.AddAttribute(51, "placeholder", "Board");
         form.AddAttribute(52, "required", true);
-        form.AddComponentParameter(53, "Value", wek.Type);
-        form.AddComponentParameter(54, "ValueChanged", EventCallback.Factory.Create<TypeOfMeeting>(this, value => wek.Type = value));
-        form.AddComponentParameter(55, "ValueExpression", (Expression<Func<TypeOfMeeting>>)(() => wek.Type));
+        form.AddComponentParameter(53, "Value", newMeeting.Type);
+        form.AddComponentParameter(54, "ValueChanged", EventCallback.Factory.Create<TypeOfMeeting>(this, value => newMeeting.Type = value));
+        form.AddComponentParameter(55, "ValueExpression", (Expression<Func<TypeOfMeeting>>)(() => newMeeting.Type));
         form.AddAttribute(56, "ChildContent", (RenderFragment)(options =>
         {
             options.AddMarkupContent(57, "<option value>Select type</option>");
             foreach (var y in Enum.GetValues<TypeOfMeeting>())
             {
                 options.OpenElement(58, "option");
-                options.AddAttribute(59, "value", (object)y);
+                options.AddAttribute(59, "value", y);
                 options.AddContent(60, y.ToString());
                 options.CloseElement();
             }
@@ -184,8 +184,8 @@ public class AddMeeting : ComponentBase
         form.AddAttribute(99, "min", "1");
         form.AddAttribute(100, "placeholder", "Date");
         form.AddAttribute(101, "required");
-        form.AddAttribute(102, "value", BindConverter.FormatValue(wek.Duration, CultureInfo.InvariantCulture));
-        form.AddAttribute(103, "onchange", EventCallback.Factory.CreateBinder(this, (int value) => wek.Duration = value, wek.Duration, CultureInfo.InvariantCulture));
+        form.AddAttribute(102, "value", BindConverter.FormatValue(newMeeting.Duration, CultureInfo.InvariantCulture));
+        form.AddAttribute(103, "onchange", EventCallback.Factory.CreateBinder(this, (int value) => newMeeting.Duration = value, newMeeting.Duration, CultureInfo.InvariantCulture));
         form.SetUpdatesAttributeName("value");
         form.CloseElement();
         form.AddMarkupContent(104, "\r\n                ");
@@ -202,9 +202,9 @@ public class AddMeeting : ComponentBase
         form.AddComponentParameter(113, "placeholder", "Link");
         form.AddComponentParameter(114, "class", "form-control");
         form.AddComponentParameter(115, "style", "height:100%; width:100%; resize: none;");
-        form.AddComponentParameter(116, "Value", wek.Link);
-        form.AddComponentParameter(117, "ValueChanged", EventCallback.Factory.Create<string>(this, value => wek.Link = value));
-        form.AddComponentParameter(118, "ValueExpression", (Expression<Func<string>>)(() => wek.Link));
+        form.AddComponentParameter(116, "Value", newMeeting.Link);
+        form.AddComponentParameter(117, "ValueChanged", EventCallback.Factory.Create<string>(this, value => newMeeting.Link = value));
+        form.AddComponentParameter(118, "ValueExpression", (Expression<Func<string>>)(() => newMeeting.Link));
         form.CloseComponent();
         form.AddMarkupContent(119, "\r\n                ");
         form.AddMarkupContent(120, "<label class=\"col-form-label\" for=\"ans\">Link:</label>");
@@ -220,8 +220,8 @@ public class AddMeeting : ComponentBase
         form.AddAttribute(128, "placeholder", "Secret Code");
         form.AddAttribute(129, "required");
         form.AddAttribute(130, "maxlength", "25");
-        form.AddAttribute(131, "value", BindConverter.FormatValue(wek.SecretCode, culture: null));
-        form.AddAttribute(132, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => wek.SecretCode = value, wek.SecretCode, culture: null));
+        form.AddAttribute(131, "value", BindConverter.FormatValue(newMeeting.SecretCode, culture: null));
+        form.AddAttribute(132, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => newMeeting.SecretCode = value, newMeeting.SecretCode, culture: null));
         form.SetUpdatesAttributeName("value");
         form.CloseElement();
         form.AddMarkupContent(133, "\r\n                ");
@@ -249,9 +249,8 @@ public class AddMeeting : ComponentBase
     {
         var dateTime = date.Date;
         var timeOfDay = time.TimeOfDay;
-        var startTime = dateTime + timeOfDay;
-        wek.StartTime = startTime;
-        var response = await meeting.AddAsync(wek);
+        newMeeting.StartTime = dateTime + timeOfDay;
+        var response = await meeting.AddAsync(newMeeting);
         if (response.IsSuccess)
         {
             msg = string.Empty;

@@ -13,7 +13,7 @@ namespace TeacherPortal.Pages.Meetings
         [Inject] MercuryClient.Repos.ClientClass klass { get; set; }
         [Parameter] public bool Visible { get; set; }
         [Parameter] public long Id { get; set; }
-        private MeetingPost wek = new();
+        private MeetingPost editMeeting = new();
         DateTime date = DateTime.Today;
         DateTime time = DateTime.Now;
         string msg=string.Empty;
@@ -25,7 +25,7 @@ namespace TeacherPortal.Pages.Meetings
             {
                 date = data.StartTime.Date;
                 time = data.StartTime;
-                wek = new MeetingPost
+                editMeeting = new MeetingPost
                 {
                     Duration = data.Duration,
                     Id = data.Id,
@@ -38,13 +38,12 @@ namespace TeacherPortal.Pages.Meetings
                 };
             }
         }
-        private async void Add()
+        private async void Save()
         {
             DateTime dateonly = date.Date;
             TimeSpan timepart = time.TimeOfDay;
-            DateTime dateTime = dateonly + timepart;
-            wek.StartTime = dateTime;
-            bool pass = (await meeting.EditAsync(wek)).IsSuccess;
+            editMeeting.StartTime = dateonly + timepart;
+            bool pass = (await meeting.EditAsync(editMeeting)).IsSuccess;
             if (pass) { msg = string.Empty; visible = true; } else { msg = "Failed to edit the meeting."; }
             StateHasChanged();
         }

@@ -61,9 +61,9 @@ public class Meetings: ComponentBase
             __builder2.OpenComponent<global::Microsoft.AspNetCore.Components.Forms.EditForm>(14);
             __builder2.AddComponentParameter(15, "FormName", "form");
             __builder2.AddComponentParameter(16, "Enhance", true);
-            __builder2.AddComponentParameter(17, "Model", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(filter));
+            __builder2.AddComponentParameter(17, "Model", filter);
             __builder2.AddComponentParameter(18, "class", "row g-2");
-            __builder2.AddComponentParameter(19, "OnValidSubmit", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Forms.EditContext>(this, GetEntries)));
+            __builder2.AddComponentParameter(19, "OnValidSubmit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Forms.EditContext>(this, GetEntries));
             __builder2.AddAttribute(20, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment<global::Microsoft.AspNetCore.Components.Forms.EditContext>)((context) => (__builder3) => {
                 __builder3.AddMarkupContent(21, "<h4>Filter</h4>\r\n            ");
                 __builder3.OpenElement(22, "div");
@@ -217,11 +217,11 @@ public class Meetings: ComponentBase
             __builder2.AddMarkupContent(113, "\r\n    ");
             __builder2.OpenComponent<global::AlrivelComponents.Components.InteractionBox>(114);
             __builder2.AddComponentParameter(115, "Title", "Confirm Deleting Meeting");
-            __builder2.AddComponentParameter(116, "Type", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::AlrivelComponents.Components.InteractionBox.MessageType>(MessageType.Danger));
-            __builder2.AddComponentParameter(117, "Response", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::AlrivelComponents.Components.InteractionBox.ResponseType>(responseType));
-            __builder2.AddComponentParameter(118, "ResponseChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<global::AlrivelComponents.Components.InteractionBox.ResponseType>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AlrivelComponents.Components.InteractionBox.ResponseType>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => responseType = __value, responseType))));
-            __builder2.AddComponentParameter(119, "Visible", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(visible));
-            __builder2.AddComponentParameter(120, "VisibleChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.Boolean>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => visible = __value, visible))));
+            __builder2.AddComponentParameter(116, "Type", MessageType.Danger);
+            __builder2.AddComponentParameter(117, "Response", responseType);
+            __builder2.AddComponentParameter(118, "ResponseChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AlrivelComponents.Components.InteractionBox.ResponseType>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => responseType = __value, responseType)));
+            __builder2.AddComponentParameter(119, "Visible", visible);
+            __builder2.AddComponentParameter(120, "VisibleChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => visible = __value, visible)));
             __builder2.AddAttribute(121, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                 __builder3.AddMarkupContent(122, "<p>Are you sure you want to delete the meeting?</p>");
             }
@@ -232,12 +232,12 @@ public class Meetings: ComponentBase
         __builder.CloseComponent();
         __builder.AddMarkupContent(123, "\r\n");
         __builder.OpenComponent<global::TeacherPortal.Pages.Meetings.AddMeeting>(124);
-        __builder.AddComponentParameter(125, "Visible", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(addVisible));
+        __builder.AddComponentParameter(125, "Visible", addVisible);
         __builder.CloseComponent();
         __builder.AddMarkupContent(126, "\r\n");
         __builder.OpenComponent<global::TeacherPortal.Pages.Meetings.EditMeeting>(127);
-        __builder.AddComponentParameter(128, "Visible", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(editVisible));
-        __builder.AddComponentParameter(129, "Id", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int64>(meetingId));
+        __builder.AddComponentParameter(128, "Visible", editVisible);
+        __builder.AddComponentParameter(129, "Id", meetingId);
         __builder.CloseComponent();
     }
 

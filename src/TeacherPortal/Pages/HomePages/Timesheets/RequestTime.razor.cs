@@ -157,11 +157,11 @@ namespace TeacherPortal.Pages.HomePages.Timesheets
             {
                 var date = Type == 0 ? DateOnly.FromDateTime(Register.ClockIn) : DateOnly.FromDateTime(Register.ClockOut ?? Register.ClockIn);
                 var time = new TimeOnly(hour, min);
-                var timeString = new DateTime(date, time);
+                var requestedTime = new DateTime(date, time);
                 request = new TimeRequestPost
                 {
                     RegisterId = Register.Id,
-                    Time = timeString
+                    Time = requestedTime
                 };
                 var rs = await sheet.AddAsync(request);
                 if (rs.IsSuccess)

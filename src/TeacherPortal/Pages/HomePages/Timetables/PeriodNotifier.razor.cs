@@ -62,9 +62,9 @@ public class PeriodNotifier: ComponentBase, IDisposable
             else
             {
                 __builder.OpenComponent<AlrivelComponents.Components.EmbedMedia>(20);
-                __builder.AddComponentParameter(21, "ShowDownloadButton", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
-                __builder.AddComponentParameter(22, "Name", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(pdfName));
-                __builder.AddComponentParameter(23, "Data", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<byte[]>(data));
+                __builder.AddComponentParameter(21, "ShowDownloadButton", true);
+                __builder.AddComponentParameter(22, "Name", pdfName);
+                __builder.AddComponentParameter(23, "Data", data);
                 __builder.CloseComponent();
             }
 
@@ -74,13 +74,13 @@ public class PeriodNotifier: ComponentBase, IDisposable
         else
         {
             __builder.OpenComponent<AlrivelComponents.Components.NoData>(24);
-            __builder.AddComponentParameter(25, "DetailData", (object)"teaching loads");
+            __builder.AddComponentParameter(25, "DetailData", "teaching loads");
             __builder.CloseComponent();
         }
 
         __builder.OpenComponent<AlrivelComponents.Components.Busy>(26);
-        __builder.AddComponentParameter(27, "Visible", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(busy));
-        __builder.AddComponentParameter(28, "Inline", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+        __builder.AddComponentParameter(27, "Visible", busy);
+        __builder.AddComponentParameter(28, "Inline", true);
         __builder.CloseComponent();
     }
 
@@ -117,7 +117,7 @@ public class PeriodNotifier: ComponentBase, IDisposable
                 foreach (var en in entry.Entries)
                 {
                     var st = TimeOnly.FromDateTime(en.Period.StartTime);
-                    var et = TimeOnly.FromDateTime(GetEndDate(en.Period));
+                    var et = TimeOnly.FromDateTime(GetEndTime(en.Period));
                     var start = new DateTime(DateOnly.FromDateTime(dt.Date), st);
                     var end = new DateTime(DateOnly.FromDateTime(dt.Date), et);
 
@@ -134,13 +134,13 @@ public class PeriodNotifier: ComponentBase, IDisposable
 
     public void Dispose() => timer?.Dispose();
 
-    DateTime GetEndDate(Period period) => period.StartTime.AddMinutes(periodLength);
+    DateTime GetEndTime(Period period) => period.StartTime.AddMinutes(periodLength);
 
     string GetEntryDescription(Allocation allocation)
     {
         var cls = classes?.FirstOrDefault(x => x.Id == allocation.ClassId);
-        var sb = subjects?.FirstOrDefault(x => x.Id == allocation.SubjectId);
-        return $"{cls?.Description} {sb?.Description}";
+        var subject = subjects?.FirstOrDefault(x => x.Id == allocation.SubjectId);
+        return $"{cls?.Description} {subject?.Description}";
     }
 
     private async Task GetPdf()

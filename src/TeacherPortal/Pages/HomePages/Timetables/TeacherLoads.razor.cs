@@ -61,8 +61,8 @@ namespace TeacherPortal.Pages.HomePages.Timetables
         private string GetEntryDescription(Allocation allocation)
         {
             var subject = Subjects?.FirstOrDefault(x => x.Id == allocation.SubjectId);
-            var pgClass = Classes?.FirstOrDefault(x => x.Id == allocation.ClassId);
-            return $"{pgClass?.Description} {subject?.Description}";
+            var cls = Classes?.FirstOrDefault(x => x.Id == allocation.ClassId);
+            return $"{cls?.Description} {subject?.Description}";
         }
     }
 }

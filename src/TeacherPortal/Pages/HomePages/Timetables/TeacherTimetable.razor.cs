@@ -17,13 +17,13 @@ public class TeacherTimetable : ComponentBase
     private IEnumerable<TableClass>? tableClasses;
     private string html = string.Empty;
     private int duration;
-    private TableTeacher? kls;
+    private TableTeacher? teacher;
     private TeacherLoad? tLoads;
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenElement(0, "h3");
-        __builder.AddContent(1, kls?.Name);
+        __builder.AddContent(1, teacher?.Name);
         __builder.AddContent(2, " Timetable");
         __builder.CloseElement();
         __builder.AddMarkupContent(3, "\r\n<hr>\r\n");
@@ -33,14 +33,14 @@ public class TeacherTimetable : ComponentBase
             if (busy)
             {
                 __builder2.OpenComponent<AlrivelComponents.Components.Busy>(6);
-                __builder2.AddComponentParameter(7, "Visible", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(busy));
-                __builder2.AddComponentParameter(8, "Inline", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                __builder2.AddComponentParameter(7, "Visible", busy);
+                __builder2.AddComponentParameter(8, "Inline", true);
                 __builder2.CloseComponent();
             }
             else if (state.TableEntries is null)
             {
                 __builder2.OpenComponent<AlrivelComponents.Components.NoData>(9);
-                __builder2.AddComponentParameter(10, "DetailData", (object)"entries");
+                __builder2.AddComponentParameter(10, "DetailData", "entries");
                 __builder2.CloseComponent();
             }
             else
@@ -67,13 +67,13 @@ public class TeacherTimetable : ComponentBase
                                         __builder2.OpenElement(14, "div"); // periodstart
                                         __builder2.AddAttribute(15, "class", "col-md-3 col-6");
                                         __builder2.OpenComponent<TableEntry>(16);
-                                        __builder2.AddComponentParameter(17, "Classes", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Collections.Generic.IEnumerable<AlrivelSchooling.Timetable.Models.TableClass>>(tableClasses));
-                                        __builder2.AddComponentParameter(18, "Teacher", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AlrivelSchooling.Timetable.Models.TableTeacher>(kls));
-                                        __builder2.AddComponentParameter(19, "DayEntry", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AlrivelSchooling.Timetable.Models.DayEntry>(dayentry));
-                                        __builder2.AddComponentParameter(20, "Day", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AlrivelSchooling.Models.Enums.DayofWeek>(day));
-                                        __builder2.AddComponentParameter(21, "EndTime", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.DateTime>(GetEndTime(period)));
-                                        __builder2.AddComponentParameter(22, "Period", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AlrivelSchooling.Timetable.Models.Period>(period));
-                                        __builder2.AddComponentParameter(23, "TableType", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<AlrivelSchooling.Models.Enums.TypeOfTable>(AlrivelSchooling.Models.Enums.TypeOfTable.Teacher));
+                                        __builder2.AddComponentParameter(17, "Classes", tableClasses);
+                                        __builder2.AddComponentParameter(18, "Teacher", teacher);
+                                        __builder2.AddComponentParameter(19, "DayEntry", dayentry);
+                                        __builder2.AddComponentParameter(20, "Day", day);
+                                        __builder2.AddComponentParameter(21, "EndTime", GetEndTime(period));
+                                        __builder2.AddComponentParameter(22, "Period", period);
+                                        __builder2.AddComponentParameter(23, "TableType", AlrivelSchooling.Models.Enums.TypeOfTable.Teacher);
                                         __builder2.CloseComponent();
                                         __builder2.CloseElement(); // period end
                                     }
@@ -116,7 +116,7 @@ public class TeacherTimetable : ComponentBase
 
         if (tLoads is not null)
         {
-            kls = tLoads.Teacher;
+            teacher = tLoads.Teacher;
         }
 
         tableClasses = await table.GetClassesAsync();
