@@ -28,7 +28,7 @@ namespace TeacherPortal.Pages.Assignments
         /// <summary>
         /// Client for the work uploads.
         /// </summary>
-        [Inject] private MercuryClient.Data.ClientAssignment uploadFile { get; set; }
+        [Inject] private MercuryClient.Data.ClientAssignment assignment { get; set; }
         /// <summary>
         /// Client for the classes.
         /// </summary>
@@ -53,13 +53,13 @@ namespace TeacherPortal.Pages.Assignments
 
             if (file.Size <= 3396288L)
             {
-                using Stream memoryStream = file.OpenReadStream(file.Size);
+                using Stream stream = file.OpenReadStream(file.Size);
 
                 byte[] buffers = new byte[file.Size];
                 int read = 0;
                 while (read < buffers.Length)
                 {
-                    int count = await memoryStream.ReadAsync(buffers.AsMemory(read));
+                    int count = await stream.ReadAsync(buffers.AsMemory(read));
                     if (count == 0) break;
                     read += count;
                 }
@@ -86,9 +86,9 @@ namespace TeacherPortal.Pages.Assignments
 
             form.DateAdded = DateTime.Now;
 
-            if (!await uploadFile.ExistsAsync(form.Name, form.ClassId))
+            if (!await assignment.ExistsAsync(form.Name, form.ClassId))
             {
-                OperationResult op = await uploadFile.UploadAsync(form);
+                OperationResult op = await assignment.UploadAsync(form);
 
                 if (op.IsSuccess)
                 {

@@ -17,41 +17,41 @@ public partial class AddConsultationCount
     [Inject]
     private ClientConsultationDeclaration decl { get; set; } = default!;
     [Inject]
-    private ClientConsultationCount bNote { get; set; } = default!;
+    private ClientConsultationCount count { get; set; } = default!;
     [Inject]
     private ClientExam xam { get; set; } = default!;
     [Inject]
     private ClientStudent std { get; set; } = default!;
     [Inject]
-    private ClientClass form { get; set; } = default!;
-    IEnumerable<ClassResult>? forms = null;
+    private ClientClass klass { get; set; } = default!;
+    IEnumerable<ClassResult>? classes = null;
     IEnumerable<StudentDto>? students = null;
     IEnumerable<Exam>? exams = null;
-    ConsultationCountPost note = new();
+    ConsultationCountPost post = new();
     readonly Student learner = new();
     string msg = string.Empty;
-    string formId = string.Empty;
+    string classId = string.Empty;
     bool visible = false;
     IEnumerable<ConsultationDeclarationResult>? declarations = null;
     long examId = default;
     protected override async Task OnParametersSetAsync()
     {
-        forms = await form.GetClassesByTeacherAsync(State.Id, false);
+        classes = await klass.GetClassesByTeacherAsync(State.Id, false);
         exams = await xam.GetWipExamsAsync();
     }
     async void GetStudents(ChangeEventArgs e)
     {
-        formId = e?.Value?.ToString();
-        if (!string.IsNullOrEmpty(formId))
+        classId = e?.Value?.ToString();
+        if (!string.IsNullOrEmpty(classId))
         {
             busy = true;
             StateHasChanged();
-            students = await std.GetStudentsByClassAsync(formId);
+            students = await std.GetStudentsByClassAsync(classId);
             busy = false;
 
             if (examId > 0)
             {
-                declarations = await decl.GetDeclarationsAsync(formId, examId);
+                declarations = await decl.GetDeclarationsAsync(classId, examId);
             }
         }
         StateHasChanged();
@@ -66,23 +66,23 @@ public partial class AddConsultationCount
               examId = parsed;
           }  
         }
-        if (examId > 0 && !string.IsNullOrEmpty(formId))
+        if (examId > 0 && !string.IsNullOrEmpty(classId))
         {
-            declarations = await decl.GetDeclarationsAsync(formId, examId);
+            declarations = await decl.GetDeclarationsAsync(classId, examId);
         }
        
         StateHasChanged();
     }
     async void Add()
     {
-        var cnt = await bNote.AddAsync(note);
-        if (cnt.IsSuccess)
+        var op = await count.AddAsync(post);
+        if (op.IsSuccess)
         {
             visible = true;
         }
         else
         {
-            msg = cnt.Message;
+            msg = op.Message;
         }
         StateHasChanged();
     }

@@ -14,32 +14,32 @@ public partial class AddDeclaration
     [Inject]
     private State State { get; set; } = default!;
     [Inject]
-    private ClientConsultationDeclaration bNote { get; set; } = default!;
+    private ClientConsultationDeclaration decl { get; set; } = default!;
     [Inject]
     private ClientExam xam { get; set;} = default!;
     [Inject]
-    private ClientClass form { get; set; } = default!;
-    IEnumerable<ClassResult>? classForms = null;
+    private ClientClass klass { get; set; } = default!;
+    IEnumerable<ClassResult>? classes = null;
     IEnumerable<Exam>? exams = null;
-    ConsultationDeclarationPost note = new();
+    ConsultationDeclarationPost post = new();
     string msg = String.Empty;
     bool visible = false;
     protected override async Task OnParametersSetAsync()
     {
-        classForms  = await form.GetClassesByTeacherAsync(State.Id, false);
+        classes  = await klass.GetClassesByTeacherAsync(State.Id, false);
         exams       = await xam.GetWipExamsAsync();
     }
    
     async void Add()
     {
-        var not = await bNote.DeclareAsync(note);
-        if (not.IsSuccess)
+        var op = await decl.DeclareAsync(post);
+        if (op.IsSuccess)
         {
             visible = true;
         }
         else
         {
-            msg = not.Message;
+            msg = op.Message;
         }
         StateHasChanged();
     }

@@ -36,7 +36,7 @@ public class BulkConsultationCounts : ComponentBase
 
     [Inject] NavigationManager mgr {get;set;}
     [Inject] ClientStudent student {get;set;}
-    [Inject] ClientConsultationDeclaration work {get;set;}
+    [Inject] ClientConsultationDeclaration declRepo {get;set;}
     [Inject] ClientClass subject {get;set;}
     [Inject] ClientConsultationCount count {get;set;}
 
@@ -92,7 +92,7 @@ public class BulkConsultationCounts : ComponentBase
         builder.AddAttribute(34, "type", "text");
         builder.AddAttribute(35, "class", "form-control disabled");
         builder.AddAttribute(36, "id", "class");
-        builder.AddAttribute(37, "value", (object?)decl?.Possible);
+        builder.AddAttribute(37, "value", decl?.Possible);
         builder.AddAttribute(38, "disabled", true);
         builder.CloseElement();
         builder.AddMarkupContent(39, "<label>Possible No. of Counts</label>");
@@ -127,7 +127,7 @@ public class BulkConsultationCounts : ComponentBase
                     form.OpenElement(54, "div");
                     form.AddAttribute(55, "class", "col-md-6");
                     form.OpenComponent<Scaffolder<ConsultationCountPost>>(56);
-                    form.AddComponentParameter(57, "IgnoredProperties", (IEnumerable<string>)ignored);
+                    form.AddComponentParameter(57, "IgnoredProperties", ignored);
                     form.AddComponentParameter(58, "InputValue", x.Count);
                     form.AddComponentParameter(59, "InputValueChanged", EventCallback.Factory.Create<ConsultationCountPost>(this, value => x.Count = value));
                     form.CloseComponent();
@@ -164,26 +164,26 @@ public class BulkConsultationCounts : ComponentBase
 
     protected override async Task OnParametersSetAsync()
     {
-        await GetMarks();
+        await GetCounts();
     }
 
-    private async Task GetMarks()
+    private async Task GetCounts()
     {
         busy = true;
         StateHasChanged();
         items = new ();
         
-        decl = await work.GetDeclarationAsync(Id);
+        decl = await declRepo.GetDeclarationAsync(Id);
 
         if(decl is not null)
         {
             klass = await subject.GetClassAsync(decl.Class.Id);
             var entered = await count.GetAllAsync(Id);
 
-            var file = await student.GetStudentsByClassAsync(decl.Class.Id);
-            if(file is not null)
+            var students = await student.GetStudentsByClassAsync(decl.Class.Id);
+            if(students is not null)
             {
-                foreach(var x in file)
+                foreach(var x in students)
                 {
                     var exists = entered.Where(c => c.StudentId == x.Id).FirstOrDefault();
                     if(exists is null)

@@ -16,10 +16,10 @@ namespace TeacherPortal.Pages.Consultations
     public partial class EditDeclaration
     {
         [Inject] private State State { get; set; }
-        [Inject] private ClientConsultationDeclaration bNote { get; set; }
+        [Inject] private ClientConsultationDeclaration decl { get; set; }
 
         /// <summary>
-        /// The id of note to edit.
+        /// The id of the declaration to edit.
         /// </summary>
         [Parameter] public long Id { get; set; }
         /// <summary>
@@ -28,22 +28,22 @@ namespace TeacherPortal.Pages.Consultations
         [Parameter] public bool Visible { get; set; }
 
         [Inject] private ClientExam xam { get; set; }
-        [Inject] private ClientClass form { get; set; }
-        private IEnumerable<ClassResult> classForms;
+        [Inject] private ClientClass klass { get; set; }
+        private IEnumerable<ClassResult> classes;
         private IEnumerable<Exam> exams;
 
-        private ConsultationDeclarationPost note = new ConsultationDeclarationPost();
+        private ConsultationDeclarationPost post = new ConsultationDeclarationPost();
         private string msg = string.Empty;
         private bool visible;
 
         protected override async Task OnParametersSetAsync()
         {
-            classForms = await form.GetClassesByTeacherAsync(State.Id);
+            classes = await klass.GetClassesByTeacherAsync(State.Id);
             exams = await xam.GetWipExamsAsync();
 
-            ConsultationDeclarationResult data = await bNote.GetDeclarationAsync(Id);
+            ConsultationDeclarationResult data = await decl.GetDeclarationAsync(Id);
             if (data is not null)
-                note = new ConsultationDeclarationPost
+                post = new ConsultationDeclarationPost
                 {
                     ClassId = data.Class.Id,
                     ExamId = data.Exam.Id,
@@ -52,9 +52,9 @@ namespace TeacherPortal.Pages.Consultations
                 };
         }
 
-        private async void Add()
+        private async void Save()
         {
-            OperationResult op = await bNote.EditAsync(note);
+            OperationResult op = await decl.EditAsync(post);
             if (op.IsSuccess)
             {
                 visible = true;

@@ -15,7 +15,7 @@ public class Profiles : ComponentBase
 {
     [Inject] private AlrivelSchooling.Dtos.State State { get; set; } = null!;
     [Inject] private ClientTeacher tr { get; set; } = null!;
-    [Inject] private ClientProfile ass { get; set; } = null!;
+    [Inject] private ClientProfile profile { get; set; } = null!;
 
     private TeacherProfileDto? teacherProfileDto;
     private bool loading;
@@ -57,14 +57,14 @@ public class Profiles : ComponentBase
 
     protected override async Task OnParametersSetAsync()
     {
-        await GetAssessments();
+        await GetProfiles();
     }
 
-    private async Task GetAssessments()
+    private async Task GetProfiles()
     {
         loading = true;
         StateHasChanged();
-        var response = await ass.GetProfilesAsync(State.Id);
+        var response = await profile.GetProfilesAsync(State.Id);
         var profiles = response
             ?.Where(y => y?.Teacher?.Id == State.Id)
             .ToList();
