@@ -127,7 +127,7 @@ namespace TeacherPortal.Pages.Exams.Comments
         protected override async Task OnParametersSetAsync()
         {
             var result = await com.GetCommentAsync(Id);
-            subjectComment = result != null ? result : new();
+            subjectComment = result ?? new();
             if (subjectComment != null)
             {
                 student = await std.GetStudentDtoAsync(subjectComment.StudentId);
